@@ -1,6 +1,6 @@
 using FenmeBex.DesktopConsole;
-using HarePoint.WorkflowManagement.ContentTypes;
-using HarePoint.WorkflowManagement.ZipPackage;
+using FenmeBex.WorkflowManagement.ContentTypes;
+using FenmeBex.WorkflowManagement.ZipPackage;
 using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
 using FenmeBex.WorkflowMigrator.MigrateContentTypeWizard;
 using FenmeBex.WorkflowMigrator.Properties;

@@ -10,6 +10,7 @@ using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
 using FenmeBex.DesktopConsole;
 using FenmeBex.WorkflowMigrator.Properties;
 using FenmeBex.WorkflowMigrator.Common;
+using NodeConnectionState = FenmeBex.WorkflowMigrator.NodeSiteChildControl.ConnectionState;
 using Microsoft.SharePoint.Client;
 
 namespace FenmeBex.WorkflowMigrator

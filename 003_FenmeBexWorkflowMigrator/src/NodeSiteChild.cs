@@ -1,6 +1,5 @@
 namespace FenmeBex.WorkflowMigrator
 {
-    using BetterListViewExpress;
     using FenmeBex.DesktopConsole;
     using FenmeBex.WorkflowMigrator.Common;
     using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;

@@ -3,6 +3,7 @@ using System;
 using System.Windows.Forms;
 
 using FenmeBex.WorkflowMigrator.Common;
+using NodeConnectionState = FenmeBex.WorkflowMigrator.NodeSiteChildControl.ConnectionState;
 using FenmeBex.WorkflowMigrator.Properties;
 
 namespace FenmeBex.WorkflowMigrator {

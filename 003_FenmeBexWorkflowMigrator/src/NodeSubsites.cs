@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 using FenmeBex.DesktopConsole;
 using FenmeBex.WorkflowMigrator.Properties;
-using HarePoint.WorkflowManagement;
+using FenmeBex.WorkflowManagement;
 
 namespace FenmeBex.WorkflowMigrator
 {

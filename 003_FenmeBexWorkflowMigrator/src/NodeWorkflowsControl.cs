@@ -328,6 +328,7 @@ namespace FenmeBex.WorkflowMigrator
             this.listView.TabIndex = 6;
             this.listView.UseCompatibleStateImageBehavior = false;
             this.listView.View = View.Details;
+            this.listView.ColumnClick += new ColumnClickEventHandler(this.listView_ColumnClick);
             this.listView.ItemDrag += new ItemDragEventHandler(this.listView_ItemDrag);
             this.listView.ItemSelectionChanged += new ListViewItemSelectionChangedEventHandler(this.listView_ItemSelectionChanged);
             this.listView.MouseClick += new MouseEventHandler(this.listView_MouseClick);

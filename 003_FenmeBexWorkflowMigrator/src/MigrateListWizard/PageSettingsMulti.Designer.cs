@@ -2,7 +2,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateListWizard
 {
     public partial class PageSettingsMulti : PageBase
     {
-        HarePoint.WorkflowManagement.Lists.ListItemUploadOptions[] _options;
+        FenmeBex.WorkflowManagement.Lists.ListItemUploadOptions[] _options;
        
         /// <summary> 
         /// Required designer variable.

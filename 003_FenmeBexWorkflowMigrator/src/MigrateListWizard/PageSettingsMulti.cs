@@ -4,10 +4,10 @@ using System.ComponentModel;
 using System.Linq;
 using System.Management;
 using System.Windows.Forms;
-using HarePoint.WorkflowManagement;
-using HarePoint.WorkflowManagement.Lists;
+using FenmeBex.WorkflowManagement;
+using FenmeBex.WorkflowManagement.Lists;
 using FenmeBex.WorkflowMigrator.MigrateContentTypeWizard;
-using HarePoint.WorkflowManagement.ContentTypes;
+using FenmeBex.WorkflowManagement.ContentTypes;
 using FenmeBex.WorkflowMigrator.Properties;
 
 namespace FenmeBex.WorkflowMigrator.MigrateListWizard

@@ -1,5 +1,5 @@
 using System.Linq;
-using HarePoint.WorkflowManagement.Lists;
+using FenmeBex.WorkflowManagement.Lists;
 using FenmeBex.WorkflowMigrator.MigrateWizard;
 
 using System.Windows.Forms;

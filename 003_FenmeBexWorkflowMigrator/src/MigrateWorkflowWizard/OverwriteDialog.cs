@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using HarePoint.WorkflowManagement;
+using FenmeBex.WorkflowManagement;
 using FenmeBex.WorkflowMigrator.Properties;
 
 namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard

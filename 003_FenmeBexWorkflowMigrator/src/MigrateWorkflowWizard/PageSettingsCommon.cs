@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.SharePoint.Client;
 using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
-using HarePoint.WorkflowManagement;
+using FenmeBex.WorkflowManagement;
 using FenmeBex.WorkflowMigrator.Properties;
 using System.ComponentModel;
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
 using FenmeBex.WorkflowMigrator.Properties;
-using HarePoint.WorkflowManagement.Workflows;
+using FenmeBex.WorkflowManagement.Workflows;
 
 namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
 {
