@@ -109,13 +109,24 @@ namespace FenmeBex.DesktopConsole
 
         /// <summary>
         /// Takes the node and its whole subtree out of the console. The nodes keep their Parent,
-        /// so a moved branch can be added back node by node.
+        /// so a moved branch can be added back node by node. A selection inside the subtree moves
+        /// to the parent first, so the removed node is deactivated and the parent activated.
         /// </summary>
         protected internal void RemoveNode(Node node)
         {
             var treeNode = GetTreeNode(node);
             if (treeNode == null)
                 return;
+
+            for (var selected = TreeView.SelectedNode; selected != null; selected = selected.Parent)
+            {
+                if (selected == treeNode)
+                {
+                    if (treeNode.Parent != null)
+                        TreeView.SelectedNode = treeNode.Parent;
+                    break;
+                }
+            }
 
             treeNode.Remove();
             Unregister(treeNode);

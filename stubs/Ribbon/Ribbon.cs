@@ -114,7 +114,7 @@ namespace System.Windows.Forms
     public class RibbonTab
     {
         internal readonly ToolStripButton Header = new ToolStripButton();
-        internal readonly FlowLayoutPanel Body = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false };
+        internal readonly FlowLayoutPanel Body = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, AutoScroll = true };
 
         public RibbonTab()
         {

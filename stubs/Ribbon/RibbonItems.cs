@@ -1,34 +1,42 @@
 // Stand-in for the items of the Ribbon-for-WinForms library (RibbonItem, RibbonButton,
-// RibbonOrbMenuItem, RibbonSeparator) and its orb drop-down, written from their callers: each
-// item is a ToolStrip item underneath, and the orb drop-down is the ribbon's "File" menu.
+// RibbonOrbMenuItem, RibbonSeparator) and its orb drop-down, written from their callers: a panel
+// item is a plain control, an orb menu item a ToolStripMenuItem of the ribbon's "File" menu.
 using System.Collections.ObjectModel;
 using System.Drawing;
 
 namespace System.Windows.Forms
 {
+    /// <summary>
+    /// A ribbon item is a control on its panel, or an entry of the orb's menu.
+    /// </summary>
     public abstract class RibbonItem
     {
-        internal readonly ToolStripItem Item;
+        internal readonly Control Control;
+        internal readonly ToolStripItem MenuItem;
 
-        protected RibbonItem(ToolStripItem item)
+        protected RibbonItem(Control control, ToolStripItem menuItem)
         {
-            Item = item;
+            Control = control;
+            MenuItem = menuItem;
         }
     }
 
     public class RibbonSeparator : RibbonItem
     {
         public RibbonSeparator()
-            : base(new ToolStripSeparator())
+            : base(new Label { AutoSize = false, BorderStyle = BorderStyle.Fixed3D, Width = 2, Height = 60 }, new ToolStripSeparator())
         {
         }
     }
 
     /// <summary>
-    /// Visible, Enabled and Checked report the state last set, whether or not the ribbon is shown.
+    /// On a panel the button shows its large image above the text, and looks pressed while
+    /// checked. Visible, Enabled and Checked report the state last set, whether or not the ribbon
+    /// is shown.
     /// </summary>
     public class RibbonButton : RibbonItem
     {
+        private static readonly ToolTip ToolTips = new ToolTip();
         private Image _image;
         private Image _smallImage;
         private bool _visible = true;
@@ -37,22 +45,29 @@ namespace System.Windows.Forms
         private string _toolTip;
 
         public RibbonButton(string text)
-            : this(new ToolStripButton(text) { TextImageRelation = TextImageRelation.ImageAboveText, ImageScaling = ToolStripItemImageScaling.None, AutoToolTip = false })
+            : base(CreateButton(text), null)
         {
+            Control.Click += (s, e) => PerformClick();
         }
 
-        protected RibbonButton(ToolStripItem item)
-            : base(item)
+        protected RibbonButton(ToolStripMenuItem menuItem)
+            : base(null, menuItem)
         {
-            item.Click += (s, e) => PerformClick();
+            MenuItem.Click += (s, e) => PerformClick();
         }
 
         public event EventHandler Click;
 
         public string Text
         {
-            get { return Item.Text; }
-            set { Item.Text = value; }
+            get { return Control != null ? Control.Text : MenuItem.Text; }
+            set
+            {
+                if (Control != null)
+                    Control.Text = value;
+                else
+                    MenuItem.Text = value;
+            }
         }
 
         public Image Image
@@ -75,22 +90,37 @@ namespace System.Windows.Forms
             set
             {
                 _checked = value;
-                var button = Item as ToolStripButton;
-                if (button != null)
-                    button.Checked = value;
+                if (Control != null)
+                    ((CheckBox)Control).Checked = value;
+                else
+                    ((ToolStripMenuItem)MenuItem).Checked = value;
             }
         }
 
         public bool Enabled
         {
             get { return _enabled; }
-            set { _enabled = value; Item.Enabled = value; }
+            set
+            {
+                _enabled = value;
+                if (Control != null)
+                    Control.Enabled = value;
+                else
+                    MenuItem.Enabled = value;
+            }
         }
 
         public bool Visible
         {
             get { return _visible; }
-            set { _visible = value; Item.Visible = value; }
+            set
+            {
+                _visible = value;
+                if (Control != null)
+                    Control.Visible = value;
+                else
+                    MenuItem.Visible = value;
+            }
         }
 
         /// <summary>
@@ -102,7 +132,14 @@ namespace System.Windows.Forms
         public string ToolTip
         {
             get { return _toolTip; }
-            set { _toolTip = value; Item.ToolTipText = value; }
+            set
+            {
+                _toolTip = value;
+                if (Control != null)
+                    ToolTips.SetToolTip(Control, value);
+                else
+                    MenuItem.ToolTipText = value;
+            }
         }
 
         /// <summary>
@@ -122,9 +159,29 @@ namespace System.Windows.Forms
                 click(this, EventArgs.Empty);
         }
 
+        private static CheckBox CreateButton(string text)
+        {
+            var button = new CheckBox
+            {
+                Appearance = Appearance.Button,
+                AutoCheck = false,
+                AutoSize = true,
+                FlatStyle = FlatStyle.Flat,
+                MinimumSize = new Size(48, 0),
+                Text = text,
+                TextImageRelation = TextImageRelation.ImageAboveText
+            };
+            button.FlatAppearance.BorderSize = 0;
+            button.FlatAppearance.CheckedBackColor = SystemColors.GradientActiveCaption;
+            return button;
+        }
+
         private void UpdateImage()
         {
-            Item.Image = Item is ToolStripMenuItem ? (_smallImage ?? _image) : (_image ?? _smallImage);
+            if (Control != null)
+                ((CheckBox)Control).Image = _image ?? _smallImage;
+            else
+                MenuItem.Image = _smallImage ?? _image;
         }
     }
 
@@ -148,7 +205,7 @@ namespace System.Windows.Forms
     {
         public RibbonOrbDropDown()
         {
-            MenuItems = new RibbonCollection<RibbonItem>((i, item) => Items.Insert(i, item.Item), item => Items.Remove(item.Item));
+            MenuItems = new RibbonCollection<RibbonItem>((i, item) => Items.Insert(i, item.MenuItem), item => Items.Remove(item.MenuItem));
         }
 
         public int BorderRoundness { get; set; }

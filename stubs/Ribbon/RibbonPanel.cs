@@ -1,5 +1,5 @@
-// Stand-in for RibbonPanel of the Ribbon-for-WinForms library, written from its callers: a group
-// of ribbon items on a ToolStrip with the panel's title beneath it.
+// Stand-in for RibbonPanel of the Ribbon-for-WinForms library, written from its callers: a framed
+// row of ribbon items with the panel's title beneath it.
 using System.Collections.ObjectModel;
 using System.Drawing;
 
@@ -7,17 +7,19 @@ namespace System.Windows.Forms
 {
     public class RibbonPanel
     {
-        internal readonly Panel Box = new Panel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
-        private readonly ToolStrip _strip = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = DockStyle.None, AutoSize = true, ImageScalingSize = new Size(32, 32) };
-        private readonly Label _title = new Label { Dock = DockStyle.Bottom, TextAlign = ContentAlignment.MiddleCenter, Height = 16 };
+        internal readonly FlowLayoutPanel Box = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, BorderStyle = BorderStyle.FixedSingle };
+        private readonly FlowLayoutPanel _row = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = Padding.Empty };
+        private readonly Label _title = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter };
         private bool _visible = true;
         private bool _enabled = true;
 
         public RibbonPanel()
         {
-            Box.Controls.Add(_strip);
+            Box.Controls.Add(_row);
             Box.Controls.Add(_title);
-            Items = new RibbonCollection<RibbonItem>((i, item) => _strip.Items.Insert(i, item.Item), item => _strip.Items.Remove(item.Item));
+            Items = new RibbonCollection<RibbonItem>(
+                (i, item) => { _row.Controls.Add(item.Control); _row.Controls.SetChildIndex(item.Control, i); },
+                item => _row.Controls.Remove(item.Control));
         }
 
         /// <summary>
