@@ -6,15 +6,15 @@ using System.Drawing;
 
 namespace System.Windows.Forms
 {
-    public enum RibbonOrbStyle { Office_2007, Office_2010 }
+    public enum RibbonOrbStyle { Office_2010 }
 
-    public enum RibbonTheme { Blue, Normal }
+    public enum RibbonTheme { Blue }
 
-    public enum RibbonArrowDirection { Up, Down, Right, Left }
+    public enum RibbonArrowDirection { Left }
 
-    public enum RibbonButtonStyle { Normal, DropDown, SplitDropDown }
+    public enum RibbonButtonStyle { Normal }
 
-    public enum RibbonElementSizeMode { None, Overflow, Compact, Medium, Large, DropDown }
+    public enum RibbonElementSizeMode { Large }
 
     public class Ribbon : Control
     {
@@ -81,33 +81,29 @@ namespace System.Windows.Forms
 
         public Collection<RibbonTab> Tabs { get; private set; }
 
-        public RibbonTab ActiveTab
+        private void ShowTab(RibbonTab tab)
         {
-            get { return _activeTab; }
-            set
-            {
-                _activeTab = value;
-                _body.Controls.Clear();
-                foreach (var tab in Tabs)
-                    tab.Header.Checked = tab == value;
-                if (value != null)
-                    _body.Controls.Add(value.Body);
-            }
+            _activeTab = tab;
+            _body.Controls.Clear();
+            foreach (var t in Tabs)
+                t.Header.Checked = t == tab;
+            if (tab != null)
+                _body.Controls.Add(tab.Body);
         }
 
         private void TabInserted(int index, RibbonTab tab)
         {
             _header.Items.Insert(index + 1, tab.Header);
-            tab.Header.Click += (s, e) => ActiveTab = tab;
+            tab.Header.Click += (s, e) => ShowTab(tab);
             if (_activeTab == null)
-                ActiveTab = tab;
+                ShowTab(tab);
         }
 
         private void TabRemoved(RibbonTab tab)
         {
             _header.Items.Remove(tab.Header);
             if (_activeTab == tab)
-                ActiveTab = Tabs.Count > 0 ? Tabs[0] : null;
+                ShowTab(Tabs.Count > 0 ? Tabs[0] : null);
         }
     }
 
@@ -136,7 +132,7 @@ namespace System.Windows.Forms
     /// Ordered list that tells its owner of every item put in or taken out, so the WinForms
     /// controls underneath follow it.
     /// </summary>
-    public class RibbonCollection<T> : Collection<T>
+    internal class RibbonCollection<T> : Collection<T>
     {
         private readonly Action<int, T> _inserted;
         private readonly Action<T> _removed;

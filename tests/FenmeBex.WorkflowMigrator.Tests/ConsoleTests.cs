@@ -54,6 +54,8 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 AddNode(Root);
             }
 
+            public void Add(Node node) { AddNode(node); }
+
             public void Remove(Node node) { RemoveNode(node); }
         }
 
@@ -74,6 +76,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
             Assert.Same(console.Root, sub.GetFirstParent<Folder>("Root"));
             Assert.Null(sub.GetFirstParent<Site>());
             Assert.Throws<InvalidOperationException>(() => folder.AddChildNode(site));
+            Assert.Equal("Node has been already added to the console.", Assert.Throws<InvalidOperationException>(() => console.Add(site)).Message);
 
             console.Remove(folder);
             Assert.Equal(new Node[] { site }, console.Root.Nodes);
