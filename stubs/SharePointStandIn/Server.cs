@@ -13,6 +13,7 @@ namespace SharePointStandIn
     using System.Linq;
     using System.Net;
     using System.Text;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using System.Web;
     using System.Xml.Linq;
@@ -126,9 +127,17 @@ namespace SharePointStandIn
         {
             HttpListenerRequest req = ctx.Request;
             string path = Uri.UnescapeDataString(req.Url.AbsolutePath);
+            // The body is read before any refusal, so the connection stays usable for the retry.
+            byte[] body;
+            using (MemoryStream ms = new MemoryStream())
+            {
+                req.InputStream.CopyTo(ms);
+                body = ms.ToArray();
+            }
+
             if (path == "/_login")
             {
-                SignIn(ctx);
+                SignIn(ctx, body);
                 return;
             }
 
@@ -144,13 +153,6 @@ namespace SharePointStandIn
             if (!Authenticate(ctx, web, out user))
                 return;
 
-            byte[] body;
-            using (MemoryStream ms = new MemoryStream())
-            {
-                req.InputStream.CopyTo(ms);
-                body = ms.ToArray();
-            }
-
             if (req.HttpMethod == "POST" && rest.Equals("_vti_bin/client.svc/ProcessQuery", StringComparison.OrdinalIgnoreCase))
                 ProcessQuery(ctx, web, user, body);
             else if (req.HttpMethod == "POST" && rest.Equals("_vti_bin/_vti_aut/author.dll", StringComparison.OrdinalIgnoreCase))
@@ -165,6 +167,8 @@ namespace SharePointStandIn
                 string file = FilePath(web, rest);
                 Directory.CreateDirectory(Path.GetDirectoryName(file));
                 File.WriteAllBytes(file, body);
+                RecordFile(web, rest, user, null);
+                Save(web);
                 Send(ctx.Response, 201, "text/plain", new byte[0]);
             }
             else if (rest.Length > 0 && File.Exists(FilePath(web, rest)) && !IsWebFile(web, rest))
@@ -271,16 +275,13 @@ namespace SharePointStandIn
         /// The claims sign-in page: a form for user name and password; a match sets the FedAuth
         /// cookie (base64 of "user:password") and goes back to ReturnUrl.
         /// </summary>
-        void SignIn(HttpListenerContext ctx)
+        void SignIn(HttpListenerContext ctx, byte[] body)
         {
             string returnUrl = ctx.Request.QueryString["ReturnUrl"] ?? "/";
             string message = "";
             if (ctx.Request.HttpMethod == "POST")
             {
-                string form;
-                using (StreamReader r = new StreamReader(ctx.Request.InputStream))
-                    form = r.ReadToEnd();
-                var values = HttpUtility.ParseQueryString(form);
+                var values = HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body));
                 string rest;
                 WebData web = FindWeb(returnUrl, out rest);
                 string pair = values["user"] + ":" + values["password"];
@@ -363,6 +364,8 @@ namespace SharePointStandIn
                     Directory.CreateDirectory(Path.GetDirectoryName(file));
                     using (FileStream fs = File.Create(file))
                         fs.Write(body, lf + 1, body.Length - lf - 1);
+                    RecordFile(web, url, user, Value(form, "meta_info=[", ']'));
+                    Save(web);
                     html.Append("<p>message=successfully put document '" + url + "' as '" + url + "'\n");
                     html.Append("<p>document=\n<ul>\n<li>document_name=" + url + "\n</ul>\n");
                 }
@@ -549,12 +552,16 @@ namespace SharePointStandIn
                         throw new OperationException("ServerUnauthorizedAccessException", "Access denied.");
                     Directory.CreateDirectory(Path.GetDirectoryName(write));
                     File.WriteAllBytes(write, Convert.FromBase64String(op.Value));
+                    RecordFile(web, path, user, null);
                     result.Add(FileElement(web, write));
                     break;
                 case "DeleteFile":
                     string del = FilePath(web, path);
                     if (IsWebFile(web, path) || del == web.Folder)
                         throw new OperationException("ServerUnauthorizedAccessException", "Access denied.");
+                    string url = SiteUrl(web, del);
+                    web.Doc.Root.Elements("Files").Elements("File").Where(f => IsUnder((string)f.Attribute("Url"), url)).Remove();
+                    web.Changed = true;
                     if (File.Exists(del))
                         File.Delete(del);
                     else if (Directory.Exists(del))
@@ -633,11 +640,74 @@ namespace SharePointStandIn
             return web.Url + path.Substring(web.Folder.Length).Replace(Path.DirectorySeparatorChar, '/');
         }
 
+        static string SiteUrl(WebData web, string path)
+        {
+            return path.Substring(web.Folder.Length).Replace(Path.DirectorySeparatorChar, '/').Trim('/');
+        }
+
+        static bool IsUnder(string url, string folder)
+        {
+            return string.Equals(url, folder, StringComparison.OrdinalIgnoreCase) || url.StartsWith(folder + "/", StringComparison.OrdinalIgnoreCase);
+        }
+
+        static string Iso(DateTime utc)
+        {
+            return utc.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A file as listed: name, URLs, length, and the Author, ModifiedBy, Created and
+        /// TimeLastModified the web keeps for it under Files (the disk's time where it keeps none).
+        /// </summary>
         static XElement FileElement(WebData web, string file)
         {
             FileInfo fi = new FileInfo(file);
-            return new XElement("File", new XAttribute("Name", fi.Name), new XAttribute("ServerRelativeUrl", ServerUrl(web, file)),
-                new XAttribute("Length", fi.Length), new XAttribute("TimeLastModified", fi.LastWriteTimeUtc.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture)));
+            XElement e = new XElement("File", new XAttribute("Name", fi.Name), new XAttribute("ServerRelativeUrl", ServerUrl(web, file)),
+                new XAttribute("Length", fi.Length), new XAttribute("TimeLastModified", Iso(fi.LastWriteTimeUtc)));
+            XElement record = FileRecord(web, SiteUrl(web, file));
+            if (record != null)
+                foreach (XAttribute a in record.Attributes().Where(a => a.Name != "Url"))
+                    e.SetAttributeValue(a.Name, a.Value);
+            return e;
+        }
+
+        static XElement FileRecord(WebData web, string url)
+        {
+            return web.Doc.Root.Elements("Files").Elements("File").FirstOrDefault(f => string.Equals((string)f.Attribute("Url"), url, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Keeps who wrote a file and when: from author.dll's meta_info (vti_author, vti_modifiedby,
+        /// vti_timelastmodified, e.g. "vti_modifiedby;SR|CONTOSO\\user") where it has them, else the
+        /// signed-in user and now.
+        /// </summary>
+        static void RecordFile(WebData web, string url, XElement user, string metaInfo)
+        {
+            url = url.Replace('\\', '/').Trim('/');
+            XElement files = web.Doc.Root.Element("Files");
+            if (files == null)
+                web.Doc.Root.Add(files = new XElement("Files"));
+            XElement record = FileRecord(web, url);
+            string login = user == null ? null : (string)user.Attribute("LoginName");
+            string now = Iso(DateTime.UtcNow);
+            if (record == null)
+                files.Add(record = new XElement("File", new XAttribute("Url", url), new XAttribute("Author", login ?? ""), new XAttribute("Created", now)));
+            record.SetAttributeValue("ModifiedBy", login ?? "");
+            record.SetAttributeValue("TimeLastModified", now);
+            foreach (Match m in Regex.Matches(metaInfo ?? "",
+                @"(?:vti_)?(author|modifiedby|timelastmodified)[^|;]*(?:;[A-Z]{2})?\|(?:[A-Z]{2}\|)?([^;\]]*)", RegexOptions.IgnoreCase))
+            {
+                string key = m.Groups[1].Value.ToLowerInvariant();
+                string value = m.Groups[2].Value;
+                DateTime time;
+                if (key == "author")
+                    record.SetAttributeValue("Author", value);
+                else if (key == "modifiedby")
+                    record.SetAttributeValue("ModifiedBy", value);
+                else if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out time))
+                    record.SetAttributeValue("TimeLastModified", Iso(time));
+            }
+            web.Changed = true;
         }
     }
 }
