@@ -52,5 +52,25 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void AddFolderDialogRefusesEmptyName()
+        {
+            using (AddFolderDialog dlg = new AddFolderDialog())
+            {
+                bool openAfterEmpty = false;
+                dlg.Shown += (s, e) =>
+                {
+                    dlg.FolderName = "  ";
+                    ((IButtonControl)dlg.AcceptButton).PerformClick();
+                    openAfterEmpty = dlg.Visible && dlg.DialogResult == DialogResult.None;
+                    dlg.FolderName = "Projects";
+                    ((IButtonControl)dlg.AcceptButton).PerformClick();
+                };
+                Assert.Equal(DialogResult.OK, dlg.ShowDialog());
+                Assert.True(openAfterEmpty);
+                Assert.Equal("Projects", dlg.FolderName);
+            }
+        }
     }
 }
