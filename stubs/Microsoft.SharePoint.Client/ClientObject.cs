@@ -58,9 +58,15 @@ namespace Microsoft.SharePoint.Client
             return op;
         }
 
+        /// <summary>How many levels of child elements a load brings (-1 all, 0 attributes only).</summary>
+        protected internal virtual int LoadDepth
+        {
+            get { return 0; }
+        }
+
         protected internal virtual XElement CreateLoadOperation()
         {
-            return Operation("Query", new XAttribute("Path", Path));
+            return Operation("Query", new XAttribute("Path", Path), new XAttribute("Depth", LoadDepth));
         }
 
         /// <summary>Takes the first loaded element; a collection overrides this.</summary>
@@ -119,6 +125,11 @@ namespace Microsoft.SharePoint.Client
     public partial class ClientObjectCollection<T> : ClientObject, IEnumerable<T> where T : ClientObject, new()
     {
         List<T> _items;
+
+        protected internal override int LoadDepth
+        {
+            get { return new T().LoadDepth; }
+        }
 
         protected internal override void SetLoaded(XElement result)
         {

@@ -106,6 +106,11 @@ namespace Microsoft.SharePoint.Client
     /// <summary>A content type, as SharePoint's ContentType element (ID, Name, FieldRefs).</summary>
     public partial class ContentType : ClientObject
     {
+        protected internal override int LoadDepth
+        {
+            get { return -1; }
+        }
+
         public ContentTypeId Id { get { return new ContentTypeId(GetString("ID")); } }
         public string Name { get { return GetString("Name"); } }
     }
@@ -126,6 +131,11 @@ namespace Microsoft.SharePoint.Client
     /// <summary>A field; its element is the field's schema (SharePoint's Field element).</summary>
     public partial class Field : ClientObject
     {
+        protected internal override int LoadDepth
+        {
+            get { return -1; }
+        }
+
         public Guid Id { get { return GetGuid("ID"); } }
         public string InternalName { get { return GetString("Name"); } }
         public string Title { get { return GetString("DisplayName"); } }

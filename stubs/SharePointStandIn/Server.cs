@@ -159,7 +159,7 @@ namespace SharePointStandIn
                 AuthorDll(ctx, web, user, body);
             else if (req.HttpMethod == "PUT")
             {
-                if (!CanWrite(user))
+                if (!CanWrite(user) || IsWebFile(web, rest))
                 {
                     Send(ctx.Response, 403, "text/plain", Encoding.UTF8.GetBytes("Access denied."));
                     return;
