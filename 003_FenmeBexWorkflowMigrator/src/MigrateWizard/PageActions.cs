@@ -10,8 +10,8 @@ using FenmeBex.WorkflowMigrator.Properties;
 namespace FenmeBex.WorkflowMigrator.MigrateWizard
 {
     /// <summary>
-    /// Runs the actions that the settings pages queued, each on its own worker thread, and shows
-    /// their state and progress. Actions with the same lock name run one at a time; follow-up
+    /// Runs the actions that the settings pages queued on worker threads and shows their state
+    /// and progress. Actions with the same lock name run one at a time, in order; follow-up
     /// actions (NextActions) run after their action; an abort stops every action not yet started.
     /// </summary>
     public class PageActions : PageBase
@@ -26,7 +26,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateWizard
 
         private readonly List<PageActionBase> _initialActions = new List<PageActionBase>();
         private readonly List<PageActionBase> _actions = new List<PageActionBase>();
-        private readonly Dictionary<string, object> _locks = new Dictionary<string, object>();
+        private readonly Dictionary<string, Queue<PageActionBase>> _groups = new Dictionary<string, Queue<PageActionBase>>();
         private int _pending;
         private volatile bool _aborted;
         private bool _started;
@@ -107,6 +107,10 @@ namespace FenmeBex.WorkflowMigrator.MigrateWizard
             timerUpdate.Start();
         }
 
+        /// <summary>
+        /// An action with a lock name waits behind the running actions of that name; any other
+        /// action starts at once on its own thread.
+        /// </summary>
         private void Queue(PageActionBase action)
         {
             lock (_actions)
@@ -114,51 +118,69 @@ namespace FenmeBex.WorkflowMigrator.MigrateWizard
                 _actions.Add(action);
             }
             Interlocked.Increment(ref _pending);
-            new Thread(RunAction) { IsBackground = true, Name = "PageAction " + action.Name }.Start(action);
+
+            string lockName = action.GetLockName();
+            if (lockName != null)
+            {
+                lock (_groups)
+                {
+                    Queue<PageActionBase> group;
+                    if (_groups.TryGetValue(lockName, out group))
+                    {
+                        group.Enqueue(action);
+                        return;
+                    }
+                    _groups.Add(lockName, new Queue<PageActionBase>());
+                }
+            }
+            new Thread(() => RunGroup(action, lockName)) { IsBackground = true }.Start();
         }
 
-        private object GetLock(string name)
+        /// <summary>
+        /// Runs on a worker thread: the action, then the actions queued meanwhile under the same
+        /// lock name, one after the other in the order they were queued.
+        /// </summary>
+        private void RunGroup(PageActionBase action, string lockName)
         {
-            if (name == null)
-                return new object();
-
-            lock (_locks)
+            while (action != null)
             {
-                object lockObject;
-                if (!_locks.TryGetValue(name, out lockObject))
+                RunAction(action);
+                action = null;
+                if (lockName != null)
                 {
-                    lockObject = new object();
-                    _locks.Add(name, lockObject);
+                    lock (_groups)
+                    {
+                        Queue<PageActionBase> group = _groups[lockName];
+                        if (group.Count > 0)
+                            action = group.Dequeue();
+                        else
+                            _groups.Remove(lockName);
+                    }
                 }
-                return lockObject;
             }
         }
 
         /// <summary>
-        /// Runs on a worker thread. Run rethrows only an abort; every action that has not started
-        /// by then ends as Cancelled.
+        /// Run rethrows only an abort; every action that has not started by then ends as
+        /// Cancelled, and the follow-ups of a cancelled action are not queued.
         /// </summary>
-        private void RunAction(object state)
+        private void RunAction(PageActionBase action)
         {
-            PageActionBase action = (PageActionBase)state;
-            lock (GetLock(action.GetLockName()))
+            if (_aborted || IsDisposed)
             {
-                if (_aborted || IsDisposed)
+                action.State = PageActionState.Cancelled;
+            }
+            else
+            {
+                try
                 {
-                    action.State = PageActionState.Cancelled;
+                    action.Run();
+                    action.State = action.RunResult;
                 }
-                else
+                catch (Exception)
                 {
-                    try
-                    {
-                        action.Run();
-                        action.State = action.RunResult;
-                    }
-                    catch (Exception)
-                    {
-                        _aborted = true;
-                        action.State = PageActionState.Cancelled;
-                    }
+                    _aborted = true;
+                    action.State = PageActionState.Cancelled;
                 }
             }
 
