@@ -26,6 +26,17 @@ namespace FenmeBex.WorkflowMigrator.Tests
                     Assert.Equal(new Version(14, 0, 0, 4762), ctx.ServerVersion);
                     Assert.Equal(@"CONTOSO\jdoe", ctx.Web.CurrentUser.LoginName);
                 }
+
+                // Without a password the current Windows user signs in, which an open site takes.
+                caa = new SharePointClientAuthenticator(standIn.Url("sites/target"));
+                caa.Login();
+                caa.TestConnection(null);
+                using (ClientContextEx ctx = caa.CreateClientContext())
+                {
+                    ctx.Load(ctx.Web);
+                    ctx.ExecuteQuery();
+                    Assert.Equal("Target Site", ctx.Web.Title);
+                }
             }
         }
 
