@@ -11,10 +11,16 @@
 //   Set Path + <Values a="v"/> - sets attributes;  Replace Path + element;  Delete Path
 //   Webs (child webs), Site, CurrentUser, FormatDateTime Value Format
 //   Files Folder, ReadFile Path, WriteFile Path (base64 text), DeleteFile Path (site-relative)
-// Adding a member: in a file of your own, add to the partial class a property that reads the
-// loaded element (GetString/GetBool/GetInt/GetGuid/GetDate("AttributeName")), a navigation
-// property that returns Child<T>(path) or ChildCollection<TC>(path), or a method that queues an
-// operation with Context.Queue(new XElement("Add", ...), result => ...); ExecuteQuery sends it.
+// The web XML is laid out as stubs/SharePointStandIn/SampleSites/sites/source/web.xml shows
+// (Users, Fields, ContentTypes, Lists/List with Fields, ContentTypes, Items, WorkflowAssociations;
+// Files keeps each file's Author, ModifiedBy, Created, TimeLastModified). Answers add a web
+// root's ServerRelativeUrl and Url and a List's ItemCount.
+// Adding a member: in a file of your own (csproj group "Members the engine calls"), add to the
+// partial class a property that reads the loaded element (GetString/GetBool/GetInt/GetGuid/
+// GetDate("AttributeName")), a navigation property returning Child<T>(Path + "/Sub/Element")
+// (a collection type derives from ClientObjectCollection<T>), or a method that queues an
+// operation: Context.Queue(Operation("Add", new XAttribute("Path", Path + "/Items"), element),
+// result => ...); Operation adds the object's web, ExecuteQuery sends the batch.
 namespace Microsoft.SharePoint.Client
 {
     using System;
