@@ -506,7 +506,16 @@ namespace SharePointStandIn
                     break;
                 case "Delete":
                     foreach (XElement e in Many(web, path))
+                    {
+                        // A deleted list takes its folder (documents, attachments) with it.
+                        string root = e.Name == "List" ? (string)e.Attribute("RootFolder") : null;
+                        if (!string.IsNullOrEmpty(root) && Directory.Exists(FilePath(web, root)) && !IsWebFile(web, root))
+                        {
+                            Directory.Delete(FilePath(web, root), true);
+                            web.Doc.Root.Elements("Files").Elements("File").Where(f => IsUnder((string)f.Attribute("Url"), root.Trim('/'))).Remove();
+                        }
                         e.Remove();
+                    }
                     break;
                 case "Webs":
                     foreach (string dir in ChildWebs(web.Folder))
