@@ -159,7 +159,7 @@ namespace SharePointStandIn
                 AuthorDll(ctx, web, user, body);
             else if (req.HttpMethod == "PUT")
             {
-                if (!CanWrite(user))
+                if (!CanWrite(user) || IsWebFile(web, rest))
                 {
                     Send(ctx.Response, 403, "text/plain", Encoding.UTF8.GetBytes("Access denied."));
                     return;
@@ -506,7 +506,16 @@ namespace SharePointStandIn
                     break;
                 case "Delete":
                     foreach (XElement e in Many(web, path))
+                    {
+                        // A deleted list takes its folder (documents, attachments) with it.
+                        string root = e.Name == "List" ? (string)e.Attribute("RootFolder") : null;
+                        if (!string.IsNullOrEmpty(root) && Directory.Exists(FilePath(web, root)) && !IsWebFile(web, root))
+                        {
+                            Directory.Delete(FilePath(web, root), true);
+                            web.Doc.Root.Elements("Files").Elements("File").Where(f => IsUnder((string)f.Attribute("Url"), root.Trim('/'))).Remove();
+                        }
                         e.Remove();
+                    }
                     break;
                 case "Webs":
                     foreach (string dir in ChildWebs(web.Folder))
