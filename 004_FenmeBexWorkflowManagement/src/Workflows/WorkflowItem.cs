@@ -64,6 +64,15 @@ namespace FenmeBex.WorkflowManagement.Workflows
         /// </summary>
         public string AssociatedListTitle { get { return ListTitle(ListId("ListId")); } }
 
+        /// <summary>
+        /// True when the workflow runs on the source list of that title (a list workflow's own list,
+        /// or a list a reusable workflow is associated with).
+        /// </summary>
+        internal bool IsAssociatedWith(string listTitle)
+        {
+            return AssociatedListTitle == listTitle || _settings.Elements("Associated").Any(a => (string)a.Attribute("ListTitle") == listTitle);
+        }
+
         public string SourceUrl { get { return (string)_settings.Attribute("SourceUrl"); } }
         public UserInfo ModifiedBy { get { return new UserInfo((string)_settings.Attribute("ModifiedBy")); } }
         public DateTime TimeCreated { get { return ((DateTime)_settings.Attribute("Created")).ToUniversalTime(); } }
@@ -147,8 +156,9 @@ namespace FenmeBex.WorkflowManagement.Workflows
                     XElement reference = ListReference(list.Id);
                     if (reference == null)
                         _settings.Add(reference = WorkflowManager.ListReference(list));
-                    _source.Load(list.Fields);
-                    loads.Add(new KeyValuePair<XElement, FieldCollection>(reference, list.Fields));
+                    FieldCollection fields = list.Fields;
+                    _source.Load(fields);
+                    loads.Add(new KeyValuePair<XElement, FieldCollection>(reference, fields));
                 }
                 _source.ExecuteQuery();
                 foreach (var l in loads)
@@ -197,10 +207,11 @@ namespace FenmeBex.WorkflowManagement.Workflows
 
                 Web web = ctx.Web;
                 ListCollection lists = web.Lists;
+                ContentTypeCollection contentTypes = web.AvailableContentTypes;
                 ctx.Load(web);
                 ctx.Load(web.CurrentUser);
                 ctx.Load(lists);
-                ctx.Load(web.AvailableContentTypes);
+                ctx.Load(contentTypes);
                 ctx.ExecuteQuery();
                 string[] existing = WorkflowManager.GetFolderNames(ctx);
                 options.OnUpdateProgress(30);
@@ -238,12 +249,17 @@ namespace FenmeBex.WorkflowManagement.Workflows
                 Guid targetList = options.AssociatedListId;
                 if (sourceList != Guid.Empty && targetList != Guid.Empty)
                     map[sourceList] = targetList;
-                Guid taskList = MapHelperList(ctx, lists, map, ListId("TaskListId"), options.TaskListId, ListTemplateType.Tasks, "Workflow Tasks", options);
-                Guid historyList = MapHelperList(ctx, lists, map, ListId("HistoryListId"), options.HistoryListId, ListTemplateType.WorkflowHistory, "Workflow History", options);
+                // Task and history lists are only needed where the workflow is associated.
+                bool associated = targetList != Guid.Empty || WorkflowType == WorkflowTemplateType.Site;
+                Guid taskList = associated || ListId("TaskListId") != Guid.Empty ? MapHelperList(ctx, lists, map, ListId("TaskListId"), options.TaskListId, ListTemplateType.Tasks, "Workflow Tasks", options) : Guid.Empty;
+                Guid historyList = associated || ListId("HistoryListId") != Guid.Empty ? MapHelperList(ctx, lists, map, ListId("HistoryListId"), options.HistoryListId, ListTemplateType.WorkflowHistory, "Workflow History", options) : Guid.Empty;
+                // The source association's list only matters where the workflow's files use it.
+                HashSet<Guid> used = new HashSet<Guid>(files.Where(f => WorkflowManager.IsText(f.Key) && !f.Key.EndsWith(ConfigExtension, StringComparison.OrdinalIgnoreCase))
+                    .SelectMany(f => WorkflowMarkup.FindIds(Encoding.UTF8.GetString(f.Value))));
                 foreach (XElement reference in _settings.Elements("List"))
                 {
                     Guid id = (Guid)reference.Attribute("Id");
-                    if (map.ContainsKey(id))
+                    if (map.ContainsKey(id) || (id == sourceList && !used.Contains(id)))
                         continue;
                     List match = lists.FirstOrDefault(l => l.Title == (string)reference.Attribute("Title"));
                     if (match != null)
@@ -251,10 +267,10 @@ namespace FenmeBex.WorkflowManagement.Workflows
                     else
                         options.UnavailableListList.Add(new WorkflowItemUploadOptions.UnavailableList { Id = id, Title = (string)reference.Attribute("Title") });
                 }
-                CheckFields(ctx, map, sourceList, files, options);
+                CheckFields(ctx, lists, map, sourceList, files, options);
                 options.OnUpdateProgress(40);
 
-                string contentTypeId = PrepareContentType(ctx, web, options);
+                string contentTypeId = PrepareContentType(ctx, contentTypes, options);
 
                 string folder = WorkflowManager.WorkflowsFolder + "/" + title;
                 AuthorDll.CreateUrlDirectory(ctx, folder);
@@ -274,7 +290,7 @@ namespace FenmeBex.WorkflowManagement.Workflows
 
                 try
                 {
-                    WorkflowManager.Associate(ctx, web, title, baseId, targetList, contentTypeId, taskList, historyList,
+                    WorkflowManager.Associate(ctx, lists, title, baseId, targetList, taskList, historyList,
                         options.IsStartManually ?? IsStartManually, options.IsStartOnCreate ?? IsStartOnCreate, options.IsStartOnChange ?? IsStartOnChange, WorkflowType);
                 }
                 catch (Exception e)
@@ -290,15 +306,15 @@ namespace FenmeBex.WorkflowManagement.Workflows
         }
 
         /// <summary>
-        /// The target's task or history list: the chosen one, or for Guid.Empty the target list of
-        /// the source's title, made when missing.
+        /// The target's task or history list: the chosen one, or for Guid.Empty the target's list
+        /// of the source's title, else its first list of that kind, else a new one.
         /// </summary>
         Guid MapHelperList(ClientContextEx ctx, ListCollection lists, Dictionary<Guid, Guid> map, Guid source, Guid chosen, ListTemplateType type, string defaultTitle, WorkflowItemUploadOptions options)
         {
             if (chosen == Guid.Empty)
             {
                 string title = ListTitle(source) ?? defaultTitle;
-                List match = lists.FirstOrDefault(l => l.Title == title && l.BaseTemplate == (int)type);
+                List match = lists.Where(l => l.BaseTemplate == (int)type).OrderBy(l => l.Title != title).FirstOrDefault();
                 if (match != null)
                     chosen = match.Id;
                 else
@@ -316,16 +332,16 @@ namespace FenmeBex.WorkflowManagement.Workflows
         /// Records the fields the workflow's activities use that the mapped target lists lack.
         /// Fields of the item a reusable or site workflow runs on can't be checked.
         /// </summary>
-        void CheckFields(ClientContextEx ctx, Dictionary<Guid, Guid> map, Guid sourceList, Dictionary<string, byte[]> files, WorkflowItemUploadOptions options)
+        void CheckFields(ClientContextEx ctx, ListCollection lists, Dictionary<Guid, Guid> map, Guid sourceList, Dictionary<string, byte[]> files, WorkflowItemUploadOptions options)
         {
             var references = files.Where(f => f.Key.EndsWith(".xoml", StringComparison.OrdinalIgnoreCase))
                 .SelectMany(f => WorkflowMarkup.FindFieldReferences(Encoding.UTF8.GetString(f.Value)))
                 .Select(r => new { List = r.Key == Guid.Empty ? sourceList : r.Key, Field = r.Value })
-                .Where(r => map.ContainsKey(r.List)).Distinct().ToArray();
+                .Where(r => map.ContainsKey(r.List) && lists.Any(l => l.Id == map[r.List])).Distinct().ToArray();
             Dictionary<Guid, FieldCollection> fields = new Dictionary<Guid, FieldCollection>();
             foreach (Guid list in references.Select(r => map[r.List]).Distinct())
             {
-                fields[list] = ctx.Web.Lists.GetById(list).Fields;
+                fields[list] = lists.First(l => l.Id == list).Fields;
                 ctx.Load(fields[list]);
             }
             if (fields.Count > 0)
@@ -352,11 +368,11 @@ namespace FenmeBex.WorkflowManagement.Workflows
         /// The content type a reusable workflow is published for on the target: the chosen one,
         /// or its own, copied there when asked and missing.
         /// </summary>
-        string PrepareContentType(ClientContextEx ctx, Web web, WorkflowItemUploadOptions options)
+        string PrepareContentType(ClientContextEx ctx, ContentTypeCollection contentTypes, WorkflowItemUploadOptions options)
         {
             if (!String.IsNullOrEmpty(options.NewContentTypeId))
                 return options.NewContentTypeId;
-            if (String.IsNullOrEmpty(ContentTypeId) || web.AvailableContentTypes.Any(c => c.Id.ToString() == ContentTypeId))
+            if (String.IsNullOrEmpty(ContentTypeId) || contentTypes.Any(c => c.Id.ToString() == ContentTypeId))
                 return ContentTypeId;
             if (options.IsCopyContentType && ReusableContentType != null)
             {

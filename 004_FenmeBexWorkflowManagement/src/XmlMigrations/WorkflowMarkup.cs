@@ -38,18 +38,20 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         }
 
         /// <summary>
-        /// The fields the workflow's activities read or write (their FieldName attribute), each with
-        /// the id of its list (the ListId or __ListId attribute), or Guid.Empty for the list of the
-        /// item the workflow runs on.
+        /// The fields the workflow's activities read or write (FieldName, ExternalFieldName, or
+        /// the keys of the item properties an activity sets), each with the id of its list (the
+        /// activity's ListId, __ListId or ExternalListId), or Guid.Empty for the list of the item
+        /// the workflow runs on.
         /// </summary>
         public static IEnumerable<KeyValuePair<Guid, string>> FindFieldReferences(string xoml)
         {
             foreach (XElement e in XDocument.Parse(xoml).Descendants())
             {
-                XAttribute field = e.Attribute("FieldName");
+                XAttribute field = e.Attribute("FieldName") ?? e.Attribute("ExternalFieldName") ?? (e.Name.LocalName == "DictionaryEntry" ? e.Attribute("Key") : null);
                 if (field == null || String.IsNullOrEmpty(field.Value))
                     continue;
-                XAttribute list = e.Attribute("ListId") ?? e.Attribute("__ListId");
+                XAttribute list = e.AncestorsAndSelf().SelectMany(a => a.Attributes())
+                    .FirstOrDefault(a => a.Name.LocalName == "ListId" || a.Name.LocalName == "__ListId" || a.Name.LocalName == "ExternalListId");
                 Match m = list != null ? GuidPattern.Match(list.Value) : Match.Empty;
                 yield return new KeyValuePair<Guid, string>(m.Success ? new Guid(m.Value) : Guid.Empty, field.Value);
             }
@@ -57,7 +59,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
 
         /// <summary>
         /// Rewrites a .xoml.wfconfig.xml for its new place: the template's name, files and base id,
-        /// the association's lists (Guid.Empty leaves the list out), content type and start options
+        /// the association's lists (Guid.Empty leaves a list out), content type and start options
         /// (null keeps the source's). List ids elsewhere are replaced from the map.
         /// </summary>
         public static string MigrateConfig(string xml, IDictionary<Guid, Guid> ids, string oldName, string newName, Guid baseId,
@@ -76,10 +78,10 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
             if (association != null)
             {
                 association.SetAttributeValue("ListID", listId == Guid.Empty ? null : listId.ToString("B"));
-                association.SetAttributeValue("TaskListID", taskListId.ToString("B"));
-                association.SetAttributeValue("HistoryListID", historyListId.ToString("B"));
+                association.SetAttributeValue("TaskListID", taskListId == Guid.Empty ? null : taskListId.ToString("B"));
+                association.SetAttributeValue("HistoryListID", historyListId == Guid.Empty ? null : historyListId.ToString("B"));
                 if (!String.IsNullOrEmpty(contentTypeId))
-                    association.SetAttributeValue("ContentTypeId", contentTypeId);
+                    (template != null && template.Attribute("ContentTypeId") != null ? template : association).SetAttributeValue("ContentTypeId", contentTypeId);
                 if (startManually.HasValue)
                     association.SetAttributeValue("StartManually", startManually.Value.ToString().ToLower());
                 if (startOnCreate.HasValue)
