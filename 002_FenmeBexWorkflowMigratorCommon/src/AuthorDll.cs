@@ -94,7 +94,7 @@ namespace FenmeBex.WorkflowMigrator.Common
                 newRequest = CreateRequest(clientContext, computedContent);
             }
 
-            GetResponse(newRequest);
+            GetResponse(newRequest).Dispose();
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace FenmeBex.WorkflowMigrator.Common
                 newRequest = CreateRequest(clientContext, content);
             }
 
-            GetResponse(newRequest);
+            GetResponse(newRequest).Dispose();
         }
 
         /// <summary>
