@@ -269,7 +269,7 @@ namespace FenmeBex.WorkflowMigrator.Common
                                 }
                                 else if (lineData.StartsWith(@"<li>msg=", StringComparison.CurrentCultureIgnoreCase) && !bSuccess)
                                 {
-                                    throw new Exception(lineData.Substring(6));
+                                    throw new Exception(lineData.Substring(8));
                                 }
                             }
                         }
