@@ -12,7 +12,7 @@ namespace FenmeBex.WorkflowManagement
     /// types or workflows) go into folder.GetFolder(name) the same way. Reading back, Package(stream)
     /// calls the item's internal constructor taking a PackageFolder (WorkflowItem(folder),
     /// ListItem(folder), ContentTypeItem(folder)): it reads folder.Settings at once and the files
-    /// (folder.ReadFile(name), folder.FileNames) when uploading, while the package stays open.
+    /// (folder.ReadFile(name)) when uploading, while the package stays open.
     /// </summary>
     public abstract class MigrationItem
     {

@@ -20,8 +20,8 @@ namespace FenmeBex.WorkflowManagement.Workflows
             UnavailableListList = new List<UnavailableList>();
         }
 
-        public Guid TaskListId { get; private set; }
-        public Guid HistoryListId { get; private set; }
+        internal Guid TaskListId { get; private set; }
+        internal Guid HistoryListId { get; private set; }
 
         /// <summary>
         /// The target list a list workflow is associated with.

@@ -17,7 +17,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         /// <summary>
         /// Every id written in the text, braced or not.
         /// </summary>
-        public static IEnumerable<Guid> FindIds(string text)
+        internal static IEnumerable<Guid> FindIds(string text)
         {
             return GuidPattern.Matches(text).Cast<Match>().Select(m => new Guid(m.Value)).Distinct();
         }
@@ -25,7 +25,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         /// <summary>
         /// Replaces each id found in the map by its target, keeping the letter case it was written in.
         /// </summary>
-        public static string ReplaceIds(string text, IDictionary<Guid, Guid> ids)
+        internal static string ReplaceIds(string text, IDictionary<Guid, Guid> ids)
         {
             return GuidPattern.Replace(text, m =>
             {
@@ -43,7 +43,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         /// activity's ListId, __ListId or ExternalListId), or Guid.Empty for the list of the item
         /// the workflow runs on.
         /// </summary>
-        public static IEnumerable<KeyValuePair<Guid, string>> FindFieldReferences(string xoml)
+        internal static IEnumerable<KeyValuePair<Guid, string>> FindFieldReferences(string xoml)
         {
             foreach (XElement e in XDocument.Parse(xoml).Descendants())
             {
@@ -62,7 +62,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         /// the association's lists (Guid.Empty leaves a list out), content type and start options
         /// (null keeps the source's). List ids elsewhere are replaced from the map.
         /// </summary>
-        public static string MigrateConfig(string xml, IDictionary<Guid, Guid> ids, string oldName, string newName, Guid baseId,
+        internal static string MigrateConfig(string xml, IDictionary<Guid, Guid> ids, string oldName, string newName, Guid baseId,
             Guid listId, Guid taskListId, Guid historyListId, string contentTypeId, bool? startManually, bool? startOnCreate, bool? startOnChange)
         {
             XDocument doc = XDocument.Parse(ReplaceIds(xml, ids));
@@ -98,7 +98,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         /// <summary>
         /// "Workflows/Old/Old.xoml" becomes "Workflows/New/New.xoml".
         /// </summary>
-        public static string RenameFile(string path, string oldName, string newName)
+        internal static string RenameFile(string path, string oldName, string newName)
         {
             if (oldName == newName)
                 return path;

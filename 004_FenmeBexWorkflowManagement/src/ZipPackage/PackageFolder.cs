@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
 using System.Xml.Linq;
 
 namespace FenmeBex.WorkflowManagement.ZipPackage
@@ -10,7 +8,7 @@ namespace FenmeBex.WorkflowManagement.ZipPackage
     /// One item's folder inside a package zip: its files and its settings (item.xml). See
     /// MigrationItem for how items use it.
     /// </summary>
-    public class PackageFolder
+    internal class PackageFolder
     {
         const string SettingsFileName = "item.xml";
         ZipArchive _zip;
@@ -26,7 +24,7 @@ namespace FenmeBex.WorkflowManagement.ZipPackage
         /// <summary>
         /// Setting it writes item.xml at once (saving); reading it loads item.xml (loading).
         /// </summary>
-        public XElement Settings
+        internal XElement Settings
         {
             get
             {
@@ -41,12 +39,12 @@ namespace FenmeBex.WorkflowManagement.ZipPackage
             }
         }
 
-        public PackageFolder GetFolder(string name)
+        internal PackageFolder GetFolder(string name)
         {
             return new PackageFolder(_zip, _path + name);
         }
 
-        public void AddFile(string name, byte[] data)
+        internal void AddFile(string name, byte[] data)
         {
             lock (_zip)
             {
@@ -58,7 +56,7 @@ namespace FenmeBex.WorkflowManagement.ZipPackage
         /// <summary>
         /// Uploads may run on several threads at once, so reads are serialised.
         /// </summary>
-        public byte[] ReadFile(string name)
+        internal byte[] ReadFile(string name)
         {
             lock (_zip)
             {
@@ -70,22 +68,6 @@ namespace FenmeBex.WorkflowManagement.ZipPackage
                 {
                     s.CopyTo(ms);
                     return ms.ToArray();
-                }
-            }
-        }
-
-        /// <summary>
-        /// Names of the files directly in this folder, without item.xml.
-        /// </summary>
-        public IEnumerable<string> FileNames
-        {
-            get
-            {
-                lock (_zip)
-                {
-                    return _zip.Entries.Select(e => e.FullName)
-                        .Where(n => n.StartsWith(_path) && n.IndexOf('/', _path.Length) < 0 && n != _path + SettingsFileName)
-                        .Select(n => n.Substring(_path.Length)).ToArray();
                 }
             }
         }
