@@ -17,7 +17,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         /// <summary>
         /// Every id written in the text, braced or not.
         /// </summary>
-        public static IEnumerable<Guid> FindIds(string text)
+        internal static IEnumerable<Guid> FindIds(string text)
         {
             return GuidPattern.Matches(text).Cast<Match>().Select(m => new Guid(m.Value)).Distinct();
         }
@@ -25,7 +25,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         /// <summary>
         /// Replaces each id found in the map by its target, keeping the letter case it was written in.
         /// </summary>
-        public static string ReplaceIds(string text, IDictionary<Guid, Guid> ids)
+        internal static string ReplaceIds(string text, IDictionary<Guid, Guid> ids)
         {
             return GuidPattern.Replace(text, m =>
             {
@@ -38,18 +38,20 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         }
 
         /// <summary>
-        /// The fields the workflow's activities read or write (their FieldName attribute), each with
-        /// the id of its list (the ListId or __ListId attribute), or Guid.Empty for the list of the
-        /// item the workflow runs on.
+        /// The fields the workflow's activities read or write (FieldName, ExternalFieldName, or
+        /// the keys of the item properties an activity sets), each with the id of its list (the
+        /// activity's ListId, __ListId or ExternalListId), or Guid.Empty for the list of the item
+        /// the workflow runs on.
         /// </summary>
-        public static IEnumerable<KeyValuePair<Guid, string>> FindFieldReferences(string xoml)
+        internal static IEnumerable<KeyValuePair<Guid, string>> FindFieldReferences(string xoml)
         {
             foreach (XElement e in XDocument.Parse(xoml).Descendants())
             {
-                XAttribute field = e.Attribute("FieldName");
+                XAttribute field = e.Attribute("FieldName") ?? e.Attribute("ExternalFieldName") ?? (e.Name.LocalName == "DictionaryEntry" ? e.Attribute("Key") : null);
                 if (field == null || String.IsNullOrEmpty(field.Value))
                     continue;
-                XAttribute list = e.Attribute("ListId") ?? e.Attribute("__ListId");
+                XAttribute list = e.AncestorsAndSelf().SelectMany(a => a.Attributes())
+                    .FirstOrDefault(a => a.Name.LocalName == "ListId" || a.Name.LocalName == "__ListId" || a.Name.LocalName == "ExternalListId");
                 Match m = list != null ? GuidPattern.Match(list.Value) : Match.Empty;
                 yield return new KeyValuePair<Guid, string>(m.Success ? new Guid(m.Value) : Guid.Empty, field.Value);
             }
@@ -57,10 +59,10 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
 
         /// <summary>
         /// Rewrites a .xoml.wfconfig.xml for its new place: the template's name, files and base id,
-        /// the association's lists (Guid.Empty leaves the list out), content type and start options
+        /// the association's lists (Guid.Empty leaves a list out), content type and start options
         /// (null keeps the source's). List ids elsewhere are replaced from the map.
         /// </summary>
-        public static string MigrateConfig(string xml, IDictionary<Guid, Guid> ids, string oldName, string newName, Guid baseId,
+        internal static string MigrateConfig(string xml, IDictionary<Guid, Guid> ids, string oldName, string newName, Guid baseId,
             Guid listId, Guid taskListId, Guid historyListId, string contentTypeId, bool? startManually, bool? startOnCreate, bool? startOnChange)
         {
             XDocument doc = XDocument.Parse(ReplaceIds(xml, ids));
@@ -76,10 +78,10 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
             if (association != null)
             {
                 association.SetAttributeValue("ListID", listId == Guid.Empty ? null : listId.ToString("B"));
-                association.SetAttributeValue("TaskListID", taskListId.ToString("B"));
-                association.SetAttributeValue("HistoryListID", historyListId.ToString("B"));
+                association.SetAttributeValue("TaskListID", taskListId == Guid.Empty ? null : taskListId.ToString("B"));
+                association.SetAttributeValue("HistoryListID", historyListId == Guid.Empty ? null : historyListId.ToString("B"));
                 if (!String.IsNullOrEmpty(contentTypeId))
-                    association.SetAttributeValue("ContentTypeId", contentTypeId);
+                    (template != null && template.Attribute("ContentTypeId") != null ? template : association).SetAttributeValue("ContentTypeId", contentTypeId);
                 if (startManually.HasValue)
                     association.SetAttributeValue("StartManually", startManually.Value.ToString().ToLower());
                 if (startOnCreate.HasValue)
@@ -96,7 +98,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
         /// <summary>
         /// "Workflows/Old/Old.xoml" becomes "Workflows/New/New.xoml".
         /// </summary>
-        public static string RenameFile(string path, string oldName, string newName)
+        internal static string RenameFile(string path, string oldName, string newName)
         {
             if (oldName == newName)
                 return path;
