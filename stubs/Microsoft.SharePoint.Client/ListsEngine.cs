@@ -28,6 +28,17 @@ namespace Microsoft.SharePoint.Client
         public int ItemCount { get { return GetInt("ItemCount"); } }
         public DateTime LastItemModifiedDate { get { return GetDate("LastItemModifiedDate"); } }
 
+        /// <summary>Known once the list is loaded.</summary>
+        public Folder RootFolder
+        {
+            get
+            {
+                Folder f = Child<Folder>(GetString("RootFolder"));
+                f.SetLoaded(null);
+                return f;
+            }
+        }
+
         public ListItemCollection GetItems(CamlQuery query)
         {
             return Child<ListItemCollection>(Path + "/Items/Item");
@@ -36,8 +47,9 @@ namespace Microsoft.SharePoint.Client
         /// <summary>The item is added by its Update.</summary>
         public ListItem AddItem(ListItemCreationInformation info)
         {
-            ListItem item = Child<ListItem>(Path + "/Items");
+            ListItem item = Create<ListItem>(Context, WebUrl, Path + "/Items");
             item.IsNew = true;
+            item.ListRootFolder = GetString("RootFolder");
             return item;
         }
 
@@ -92,12 +104,6 @@ namespace Microsoft.SharePoint.Client
 
     public partial class FieldCollection
     {
-        /// <summary>Fields are loaded with their whole schema (e.g. CHOICES).</summary>
-        protected internal override XElement CreateLoadOperation()
-        {
-            return Operation("Query", new XAttribute("Path", Path), new XAttribute("Depth", -1));
-        }
-
         public Field AddFieldAsXml(string schemaXml, bool addToDefaultView, AddFieldOptions options)
         {
             XElement e = XElement.Parse(schemaXml);
@@ -125,12 +131,6 @@ namespace Microsoft.SharePoint.Client
         }
 
         public FieldLinkCollection FieldLinks { get { return Child<FieldLinkCollection>(Path + "/FieldRefs/FieldRef"); } }
-
-        /// <summary>A content type loaded on its own comes with its FieldRefs.</summary>
-        protected internal override XElement CreateLoadOperation()
-        {
-            return Operation("Query", new XAttribute("Path", Path), new XAttribute("Depth", -1));
-        }
 
         /// <summary>Changes are stored as they are made; nothing is left to send.</summary>
         public void Update(bool updateChildren)
@@ -218,6 +218,17 @@ namespace Microsoft.SharePoint.Client
         readonly Dictionary<string, object> _changes = new Dictionary<string, object>();
 
         internal bool IsNew { get; set; }
+        internal string ListRootFolder { get; set; }
+
+        public AttachmentCollection AttachmentFiles
+        {
+            get
+            {
+                AttachmentCollection c = Child<AttachmentCollection>(Path + "/Attachments/Attachment");
+                c.Item = this;
+                return c;
+            }
+        }
 
         public Dictionary<string, object> FieldValues
         {
@@ -234,7 +245,8 @@ namespace Microsoft.SharePoint.Client
         public void Update()
         {
             XElement values = new XElement(IsNew ? "Item" : "Values",
-                _changes.Select(c => new XAttribute(c.Key, c.Value is DateTime ? ((DateTime)c.Value).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) : Convert.ToString(c.Value, CultureInfo.InvariantCulture))));
+                _changes.Select(c => new XAttribute(c.Key, c.Value is DateTime ? ((DateTime)c.Value).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) : Convert.ToString(c.Value, CultureInfo.InvariantCulture))),
+                IsNew ? new XElement("Attachments") : null);
             Context.Queue(Operation(IsNew ? "Add" : "Set", new XAttribute("Path", Path), IsNew ? new XAttribute("AutoId", "ID") : null, values), r =>
             {
                 SetLoaded(r);
@@ -248,6 +260,40 @@ namespace Microsoft.SharePoint.Client
 
     public partial class ListItemCollection : ClientObjectCollection<ListItem>
     {
+    }
+
+    public partial class Attachment : ClientObject
+    {
+        public string FileName { get { return GetString("FileName"); } }
+    }
+
+    /// <summary>An item's attachments: files in its list's Attachments/ID folder, named in its Attachments element.</summary>
+    public partial class AttachmentCollection : ClientObjectCollection<Attachment>
+    {
+        internal ListItem Item { get; set; }
+
+        protected internal override Attachment CreateItem(XElement e, int position)
+        {
+            return Child<Attachment>(Path + "[@FileName='" + (string)e.Attribute("FileName") + "']");
+        }
+
+        /// <summary>Attaches a file to an item added with its list's AddItem.</summary>
+        public Attachment Add(AttachmentCreationInformation info)
+        {
+            System.IO.MemoryStream data = new System.IO.MemoryStream();
+            info.ContentStream.CopyTo(data);
+            Context.Queue(Operation("WriteFile", new XAttribute("Path", Item.ListRootFolder + "/Attachments/" + Item.GetString("ID") + "/" + info.FileName),
+                Convert.ToBase64String(data.ToArray())), null);
+            Attachment a = Child<Attachment>(Path + "[@FileName='" + info.FileName + "']");
+            Context.Queue(Operation("Add", new XAttribute("Path", Parent(Path)), new XElement("Attachment", new XAttribute("FileName", info.FileName))), a.SetLoaded);
+            return a;
+        }
+    }
+
+    public partial class AttachmentCreationInformation
+    {
+        public string FileName { get; set; }
+        public System.IO.Stream ContentStream { get; set; }
     }
 
     public partial class ClientObject

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using FenmeBex.WorkflowManagement.ContentTypes;
 using FenmeBex.WorkflowManagement.Workflows;
 using FenmeBex.WorkflowManagement.ZipPackage;
+using FenmeBex.WorkflowMigrator.Common;
 using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
 using SP = Microsoft.SharePoint.Client;
 
@@ -29,6 +31,7 @@ namespace FenmeBex.WorkflowManagement.Lists
         private ClientContextEx _sourceContext;
         private PackageFolder _folder;
         private XElement _items;
+        private string _rootFolderUrl;
 
         public Guid Id { get; private set; }
         public string Title { get; private set; }
@@ -51,6 +54,7 @@ namespace FenmeBex.WorkflowManagement.Lists
         {
             _sourceContext = sourceContext;
             ItemSourceDisplayName = sourceContext.Url;
+            _rootFolderUrl = list.RootFolder.ServerRelativeUrl;
             Id = list.Id;
             Title = list.Title;
             Type = list.Hidden ? ListItemType.Other : list.BaseTemplate == (int)SP.ListTemplateType.DocumentLibrary ? ListItemType.DocumentLibrary : ListItemType.GenericList;
@@ -103,10 +107,19 @@ namespace FenmeBex.WorkflowManagement.Lists
                         SP.ListItemCollection items = _sourceContext.Web.Lists.GetById(Id).GetItems(SP.CamlQuery.CreateAllItemsQuery());
                         _sourceContext.Load(items);
                         _sourceContext.ExecuteQuery();
+                        Dictionary<SP.ListItem, SP.AttachmentCollection> attachments = items.ToDictionary(i => i, i => i.AttachmentFiles);
+                        foreach (SP.AttachmentCollection a in attachments.Values)
+                            _sourceContext.Load(a);
+                        _sourceContext.ExecuteQuery();
+                        // A library item's file and an item's attachments are named by their URL under the list's root folder.
                         string[] names = ItemFieldNames.ToArray();
                         _items = new XElement("Items", items.Select(i => new XElement("Item",
                             names.Where(n => i.FieldValues.ContainsKey(n) && i.FieldValues[n] != null)
-                                .Select(n => new XElement("Value", new XAttribute("Field", n), ToText(i.FieldValues[n]))))));
+                                .Select(n => new XElement("Value", new XAttribute("Field", n), ToText(i.FieldValues[n]))),
+                            Type == ListItemType.DocumentLibrary && i.FieldValues.ContainsKey("FileLeafRef") ? new XElement("File", new XAttribute("Url", i.FieldValues["FileLeafRef"]),
+                                new[] { "Author", "Editor", "Modified" }.Where(n => i.FieldValues.ContainsKey(n)).Select(n => new XAttribute(n, i.FieldValues[n]))) : null,
+                            attachments[i].Select(a => new XElement("Attachment", new XAttribute("FileName", a.FileName),
+                                new XAttribute("Url", "Attachments/" + i.FieldValues["ID"] + "/" + a.FileName))))));
                     }
                 }
                 return _items;
@@ -115,7 +128,25 @@ namespace FenmeBex.WorkflowManagement.Lists
 
         private IEnumerable<string> ItemFieldNames
         {
-            get { return new[] { "Title" }.Concat(Fields.Where(f => (string)f.Attribute("ReadOnly") != "TRUE" && (string)f.Attribute("Type") != "Computed").Select(f => (string)f.Attribute("Name"))); }
+            get { return new[] { "Title", "FileLeafRef" }.Concat(Fields.Where(f => (string)f.Attribute("ReadOnly") != "TRUE" && (string)f.Attribute("Type") != "Computed").Select(f => (string)f.Attribute("Name"))); }
+        }
+
+        /// <summary>
+        /// A file under the list's root folder, from the package or the source site.
+        /// </summary>
+        private byte[] ReadFile(string url)
+        {
+            if (_folder != null)
+                return _folder.GetFolder("Files").ReadFile(url);
+            lock (_sourceContext.SyncRoot)
+            {
+                using (Stream s = AuthorDll.GetDocument(_sourceContext, _rootFolderUrl + "/" + url))
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    s.CopyTo(ms);
+                    return ms.ToArray();
+                }
+            }
         }
 
         private static string ToText(object value)
@@ -151,6 +182,8 @@ namespace FenmeBex.WorkflowManagement.Lists
                 new XAttribute("Type", Type), new XAttribute("ItemCount", ItemCount), new XAttribute("Modified", TimeLastModified),
                 new XAttribute("Description", Description ?? ""), new XAttribute("BaseTemplate", BaseTemplate),
                 new XElement("Fields", Fields), Items);
+            foreach (string url in Items.Descendants().Attributes("Url").Select(a => a.Value))
+                folder.GetFolder("Files").AddFile(url, ReadFile(url));
             int i = 0;
             foreach (ContentTypeItem ct in ContentTypes)
             {
@@ -179,6 +212,7 @@ namespace FenmeBex.WorkflowManagement.Lists
             {
                 SP.Web web = ctx.Web;
                 SP.ListCollection all = web.Lists;
+                ctx.Load(web);
                 ctx.Load(all);
                 ctx.ExecuteQuery();
                 options.OnUpdateProgress(5);
@@ -267,16 +301,38 @@ namespace FenmeBex.WorkflowManagement.Lists
 
                 if (items != null)
                 {
+                    string root = list.RootFolder.ServerRelativeUrl;
                     List<XElement> rows = items.Elements("Item").ToList();
+                    List<KeyValuePair<SP.ListItem, XElement>> added = new List<KeyValuePair<SP.ListItem, XElement>>();
                     for (int i = 0; i < rows.Count; i++)
                     {
+                        foreach (XElement file in rows[i].Elements("File"))
+                        {
+                            // The document keeps its author, editor and time.
+                            MetaInfoDictionary meta = new MetaInfoDictionary();
+                            if (file.Attribute("Author") != null)
+                                meta[MetaInfoProperty.Author] = MetaInfoProperty.FromString((string)file.Attribute("Author"));
+                            if (file.Attribute("Editor") != null)
+                                meta[MetaInfoProperty.ModifiedBy] = MetaInfoProperty.FromString((string)file.Attribute("Editor"));
+                            if (file.Attribute("Modified") != null)
+                                meta[MetaInfoProperty.TimeLastModified] = MetaInfoProperty.FromDateTime((DateTime)file.Attribute("Modified"));
+                            using (MemoryStream ms = new MemoryStream(ReadFile((string)file.Attribute("Url"))))
+                                AuthorDll.PutDocument(ctx, root + "/" + (string)file.Attribute("Url"), ms, meta);
+                        }
                         SP.ListItem li = list.AddItem(new SP.ListItemCreationInformation());
-                        foreach (XElement v in rows[i].Elements("Value").Where(v => created.Contains((string)v.Attribute("Field"))))
+                        foreach (XElement v in rows[i].Elements("Value").Where(v => created.Contains((string)v.Attribute("Field")) || (string)v.Attribute("Field") == "FileLeafRef"))
                             li[(string)v.Attribute("Field")] = v.Value;
                         li.Update();
+                        added.Add(new KeyValuePair<SP.ListItem, XElement>(li, rows[i]));
                         if (i % 50 == 49 || i == rows.Count - 1)
                         {
                             ctx.ExecuteQuery();
+                            // Attachments go to items that exist, so after each batch.
+                            foreach (KeyValuePair<SP.ListItem, XElement> a in options.IsCopyAttachments ? added : added.Take(0))
+                                foreach (XElement file in a.Value.Elements("Attachment"))
+                                    a.Key.AttachmentFiles.Add(new SP.AttachmentCreationInformation { FileName = (string)file.Attribute("FileName"), ContentStream = new MemoryStream(ReadFile((string)file.Attribute("Url"))) });
+                            ctx.ExecuteQuery();
+                            added.Clear();
                             options.OnUpdateProgress(60 + 40 * (i + 1) / rows.Count);
                         }
                     }

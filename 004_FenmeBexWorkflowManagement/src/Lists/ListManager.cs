@@ -19,6 +19,7 @@ namespace FenmeBex.WorkflowManagement.Lists
             if (progress != null) progress(0);
             ContentTypeItemCollection siteTypes = ContentTypeManager.GetContentTypes(ctx, null);
             SP.ListCollection lists = ctx.Web.Lists;
+            ctx.Load(ctx.Web);
             ctx.Load(lists);
             ctx.ExecuteQuery();
             if (progress != null) progress(30);
