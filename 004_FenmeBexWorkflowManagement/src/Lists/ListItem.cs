@@ -128,7 +128,7 @@ namespace FenmeBex.WorkflowManagement.Lists
 
         private IEnumerable<string> ItemFieldNames
         {
-            get { return new[] { "Title", "FileLeafRef" }.Concat(Fields.Where(f => (string)f.Attribute("ReadOnly") != "TRUE" && (string)f.Attribute("Type") != "Computed").Select(f => (string)f.Attribute("Name"))); }
+            get { return new[] { "Title", "FileLeafRef", "ContentTypeId" }.Concat(Fields.Where(f => (string)f.Attribute("ReadOnly") != "TRUE" && (string)f.Attribute("Type") != "Computed").Select(f => (string)f.Attribute("Name"))); }
         }
 
         /// <summary>
@@ -276,7 +276,9 @@ namespace FenmeBex.WorkflowManagement.Lists
                 }
                 options.OnUpdateProgress(40);
 
-                // The site content types were uploaded before the list (under their own or a new id).
+                // The site content types were uploaded before the list (under their own or a new id);
+                // each item takes the list content type made from its own.
+                Dictionary<ContentTypeItem, SP.ContentType> listTypes = new Dictionary<ContentTypeItem, SP.ContentType>();
                 if (options.IsCopyContentTypes && ContentTypes.Count > 0)
                 {
                     SP.ContentTypeCollection cts = web.AvailableContentTypes;
@@ -293,7 +295,7 @@ namespace FenmeBex.WorkflowManagement.Lists
                         SP.ContentType target = cts.GetById(found.Id.ToString());
                         ctx.Load(target);
                         ctx.ExecuteQuery();
-                        list.ContentTypes.AddExistingContentType(target);
+                        listTypes[ct] = list.ContentTypes.AddExistingContentType(target);
                     }
                     ctx.ExecuteQuery();
                 }
@@ -322,6 +324,10 @@ namespace FenmeBex.WorkflowManagement.Lists
                         SP.ListItem li = list.AddItem(new SP.ListItemCreationInformation());
                         foreach (XElement v in rows[i].Elements("Value").Where(v => created.Contains((string)v.Attribute("Field")) || (string)v.Attribute("Field") == "FileLeafRef"))
                             li[(string)v.Attribute("Field")] = v.Value;
+                        string typeId = rows[i].Elements("Value").Where(v => (string)v.Attribute("Field") == "ContentTypeId").Select(v => v.Value).FirstOrDefault();
+                        KeyValuePair<ContentTypeItem, SP.ContentType> type = listTypes.Where(t => typeId != null && typeId.StartsWith(t.Key.ContentTypeId)).OrderBy(t => t.Key.ContentTypeId.Length).LastOrDefault();
+                        if (type.Value != null)
+                            li["ContentTypeId"] = type.Value.Id.ToString();
                         li.Update();
                         added.Add(new KeyValuePair<SP.ListItem, XElement>(li, rows[i]));
                         if (i % 50 == 49 || i == rows.Count - 1)
