@@ -78,6 +78,8 @@ namespace FenmeBex.WorkflowManagement.ContentTypes
                 {
                     lock (_sourceContext.SyncRoot)
                     {
+                        if (_fields != null)
+                            return _fields;
                         SP.FieldCollection fields = _sourceContext.Web.AvailableContentTypes.GetById(ContentTypeId).Fields;
                         _sourceContext.Load(fields);
                         _sourceContext.ExecuteQuery();

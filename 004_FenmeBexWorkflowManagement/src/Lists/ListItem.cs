@@ -22,9 +22,9 @@ namespace FenmeBex.WorkflowManagement.Lists
     }
 
     /// <summary>
-    /// A list or library of a site: its settings, the schemas of its own fields and its content
-    /// types. Items and workflows are read from the source site only when needed (upload or save),
-    /// unless the list came from a package.
+    /// A list or library of a site: its settings, the schemas of its fields and the site content
+    /// types of its own. Items (with their documents and attachments) and workflows are read from
+    /// the source site only when needed (upload or save), unless the list came from a package.
     /// </summary>
     public class ListItem : MigrationItem
     {
@@ -86,7 +86,7 @@ namespace FenmeBex.WorkflowManagement.Lists
         }
 
         /// <summary>
-        /// Lists whose lookup fields point at the given list.
+        /// Titles of the lists that the list's lookup fields point at.
         /// </summary>
         internal IEnumerable<string> LookupListTitles
         {
@@ -104,6 +104,8 @@ namespace FenmeBex.WorkflowManagement.Lists
                 {
                     lock (_sourceContext.SyncRoot)
                     {
+                        if (_items != null)
+                            return _items;
                         SP.ListItemCollection items = _sourceContext.Web.Lists.GetById(Id).GetItems(SP.CamlQuery.CreateAllItemsQuery());
                         _sourceContext.Load(items);
                         _sourceContext.ExecuteQuery();
