@@ -106,7 +106,7 @@ namespace FenmeBex.WorkflowMigrator
                     {
                         if (workflows != null)
                             Control.UpdateWorkflowsList(workflows);
-                        Control.UpdateInProgress(update: false);
+                        Control.UpdateInProgress(show: false);
                     }
                     catch (System.Exception ex)
                     {
@@ -267,7 +267,7 @@ namespace FenmeBex.WorkflowMigrator
                             {
                                 if (Control.IsDisposed)
                                     return;
-                                Control.UpdateInProgress(update: false);
+                                Control.UpdateInProgress(show: false);
 
                                 bool single = Control.SelectedWorkflows.Count() == 1;
                                 string msg = string.Format("{0} {1} {2}.",
@@ -297,7 +297,7 @@ namespace FenmeBex.WorkflowMigrator
                             {
                                 if (Control.IsDisposed)
                                     return;
-                                Control.UpdateInProgress(update: false);
+                                Control.UpdateInProgress(show: false);
                             }));
                         }
                     });
