@@ -9,6 +9,9 @@ namespace FenmeBex.WorkflowMigrator.Tests
     using FenmeBex.WorkflowManagement.Lists;
     using FenmeBex.WorkflowManagement.ZipPackage;
     using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
+    using FenmeBex.WorkflowMigrator.MigrateContentTypeWizard;
+    using FenmeBex.WorkflowMigrator.MigrateListWizard;
+    using FenmeBex.WorkflowMigrator.MigrateWorkflowWizard;
     using Xunit;
 
     /// <summary>
@@ -64,18 +67,21 @@ namespace FenmeBex.WorkflowMigrator.Tests
             {
                 ListItem expenses = ListManager.GetLists(Context(s, "sites/source"), null).Single(l => l.Title == "Expenses");
                 ListItemUploadOptions options = new ListItemUploadOptions(Context(s, "sites/target"), expenses.Title, null);
-                foreach (ContentTypeItem type in expenses.ContentTypes)
-                    type.Upload(new ContentTypeUploadOptions(options.TargetSiteContext, null) { IsCloneContextNeeded = true, AlreadyExistsAction = MigrationItemAlreadyExists.Skip });
-                expenses.Upload(options);
+                ContentTypeUploadOptions typeOptions = new ContentTypeUploadOptions(options.TargetSiteContext, null) { IsCloneContextNeeded = true, AlreadyExistsAction = MigrationItemAlreadyExists.Skip };
+                ActionMigrateList list = new ActionMigrateList(expenses, null, options, false);
+                ActionMigrateContentType types = new ActionMigrateContentType(expenses, typeOptions, false) { NextActions = new PageActionBase[] { list } };
+                types.Run();
+                list.Run();
 
-                Assert.Empty(options.Messages);
+                Assert.Equal(PageActionState.Success, types.RunResult);
+                Assert.Equal(PageActionState.Success, list.RunResult);
                 XElement target = TargetList(s, "Expenses");
                 Assert.Contains("ExpenseCategory", Names(target, "Fields", "Name"));
                 Assert.Equal(new[] { "Flight to Oslo", "Team dinner" }, Names(target, "Items", "Title"));
                 Assert.Equal(new[] { "Expense Report" }, Names(target, "ContentTypes", "Name"));
                 Assert.Contains("Expense Report", Names(Web(s, "sites/target"), "ContentTypes", "Name"));
                 Assert.True(File.Exists(Path.Combine(s.Folder, "sites/target/Lists/Expenses/Attachments/1/receipt.txt")));
-                Assert.Equal("Expense Approval", expenses.GetAssociatedWorkflows().Single().Title);
+                Assert.Equal("Expense Approval", ((ActionMigrateWorkflow)list.NextActions.Single()).WorkflowItem.Title);
             }
         }
 
@@ -109,7 +115,9 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 Assert.Equal(new[] { "Expenses", "Tasks" }, lists.Select(l => l.Title));
 
                 ListItemUploadOptions alone = new ListItemUploadOptions(Context(s, "sites/target"), "Tasks alone", null);
-                lists[1].Upload(alone);
+                ActionMigrateList action = new ActionMigrateList(lists[1], null, alone, false);
+                action.Run();
+                Assert.Equal(PageActionState.SuccessWithWarning, action.RunResult);
                 Assert.Equal(new[] { "Expense" }, alone.FieldsNotCreated);
                 Guid expenses = lists[0].Upload(new ListItemUploadOptions(Context(s, "sites/target"), "Expenses", null));
                 lists[1].Upload(new ListItemUploadOptions(Context(s, "sites/target"), "Tasks after", null));
@@ -126,10 +134,11 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 ContentTypeItemCollection source = ContentTypeManager.GetContentTypes(Context(s, "sites/source"), null);
                 ContentTypeItem contract = source.Single(c => c.Title == "Contract");
                 ContentTypeItem expense = source.Single(c => c.Title == "Expense Report");
-                ContentTypeUploadOptions options = new ContentTypeUploadOptions(Context(s, "sites/target"), null) { NewContentTypeTitle = "Contract", AlreadyExistsAction = MigrationItemAlreadyExists.AddSuffix, IsCopyOnSameId = true };
-                contract.Upload((ContentTypeUploadOptions)options.Clone());
-                expense.Upload((ContentTypeUploadOptions)options.Clone());
-                Assert.Throws<MigrationItemAlreadyExistsException>(() => contract.Upload((ContentTypeUploadOptions)options.Clone()));
+                Func<string, ContentTypeUploadOptions> options = title => new ContentTypeUploadOptions(Context(s, "sites/target"), null) { NewContentTypeTitle = title, AlreadyExistsAction = MigrationItemAlreadyExists.AddSuffix, IsCopyOnSameId = true };
+                new ActionMigrateContentType(new[] { contract }, options("Contract"), "Contract", false).Run();
+                new ActionMigrateContentType(new[] { expense }, options("Contract"), "Contract", false).Run();
+                ActionMigrateContentType again = new ActionMigrateContentType(new[] { contract }, options("Contract"), "Contract", false);
+                again.Run();
 
                 XElement[] types = Web(s, "sites/target").Element("ContentTypes").Elements().ToArray();
                 XElement copy = types.Single(t => (string)t.Attribute("ID") == contract.ContentTypeId);
@@ -137,6 +146,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 Assert.Contains("ContractEnd", Names(copy, "FieldRefs", "Name"));
                 Assert.Contains("ContractEnd", Names(Web(s, "sites/target"), "Fields", "Name"));
                 Assert.Equal("Contract (1)", (string)types.Single(t => (string)t.Attribute("ID") == expense.ContentTypeId).Attribute("Name"));
+                Assert.IsType<MigrationItemAlreadyExistsException>(again.Error);
             }
         }
 
