@@ -4,6 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using FenmeBex.WorkflowManagement.Workflows;
+using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
 using PelriRia.ExchangeUtils.SnapInLib;
 using Xunit;
 
@@ -17,34 +19,33 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 .Invoke(listView, new object[] { new ColumnClickEventArgs(column) });
         }
 
+        /// <summary>
+        /// The invariant culture writes dates month first with two digits, so the sample's
+        /// November 2011 workflow sorts after the 2012 ones as text and first as a date.
+        /// </summary>
         [Fact]
-        public void ListViewFilterSortsDateColumnAsDates()
+        public void WorkflowListSortsDateColumnAsDates()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             try
             {
-                using (ListViewFilter listView = new ListViewFilter())
+                using (StandIn standIn = new StandIn())
+                using (NodeWorkflowsControl control = new NodeWorkflowsControl(null))
                 {
-                    listView.View = View.Details;
-                    listView.Columns.Add("Name");
-                    listView.Columns.Add("Created Date");
-                    listView.Sorting = SortOrder.Ascending;
-                    listView.SortOrder = true;
-                    listView.SortType = LVFDataType.String;
-                    // As NodeWorkflowsControl.listView_ColumnClick: the date column sorts as dates.
-                    listView.ColumnClick += (s, e) => listView.SortType = e.Column == 1 ? LVFDataType.Date : LVFDataType.String;
-                    listView.CreateControl();
-                    foreach (var d in new[] { new DateTime(2020, 11, 5), new DateTime(2019, 12, 1), new DateTime(2020, 1, 2) })
-                        listView.Items.Add(new ListViewItem(new[] { "w" + d.Month, d.ToLocalTime().ToString() }));
+                    WorkflowItem[] workflows = WorkflowManager.GetWorkflows(new ClientContextEx(standIn.Url("sites/source")), null).ToArray();
+                    control.CreateControl();
+                    control.UpdateWorkflowsList(workflows);
+                    ListViewFilter listView = (ListViewFilter)typeof(NodeWorkflowsControl).GetField("listView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(control);
+                    Func<string[]> order = () => listView.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    string[] byCreated = workflows.OrderBy(w => w.TimeCreated).Select(w => w.Title).ToArray();
 
-                    Func<string> order = () => string.Join(",", listView.Items.Cast<ListViewItem>().Select(i => i.Text));
-                    ClickColumn(listView, 1);
-                    Assert.Equal("w12,w1,w11", order());
-                    ClickColumn(listView, 1);
-                    Assert.Equal("w11,w1,w12", order());
+                    ClickColumn(listView, 3);
+                    Assert.Equal(byCreated, order());
+                    ClickColumn(listView, 3);
+                    Assert.Equal(byCreated.Reverse(), order());
                     ClickColumn(listView, 0);
-                    Assert.Equal("w1,w11,w12", order());
+                    Assert.Equal(workflows.Select(w => w.Title).OrderBy(t => t, StringComparer.InvariantCulture), order());
                 }
             }
             finally
