@@ -22,7 +22,6 @@ namespace PelriRia.ExchangeUtils.SnapInLib
 
 		public ListViewFilter()
 		{
-			SortType = LVFDataType.String;
 			ListViewItemSorter = new ListViewFilterSorter(this);
 		}
 
