@@ -80,6 +80,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 Assert.Equal(new[] { "Flight to Oslo", "Team dinner" }, Names(target, "Items", "Title"));
                 Assert.Equal(new[] { "Expense Report" }, Names(target, "ContentTypes", "Name"));
                 Assert.Contains("Expense Report", Names(Web(s, "sites/target"), "ContentTypes", "Name"));
+                Assert.True(File.Exists(Path.Combine(s.Folder, "sites/target/Lists/Expenses/Attachments/1/receipt.txt")));
                 Assert.Equal("Expense Approval", ((ActionMigrateWorkflow)list.NextActions.Single()).WorkflowItem.Title);
             }
         }
@@ -114,7 +115,9 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 Assert.Equal(new[] { "Expenses", "Tasks" }, lists.Select(l => l.Title));
 
                 ListItemUploadOptions alone = new ListItemUploadOptions(Context(s, "sites/target"), "Tasks alone", null);
-                lists[1].Upload(alone);
+                ActionMigrateList action = new ActionMigrateList(lists[1], null, alone, false);
+                action.Run();
+                Assert.Equal(PageActionState.SuccessWithWarning, action.RunResult);
                 Assert.Equal(new[] { "Expense" }, alone.FieldsNotCreated);
                 Guid expenses = lists[0].Upload(new ListItemUploadOptions(Context(s, "sites/target"), "Expenses", null));
                 lists[1].Upload(new ListItemUploadOptions(Context(s, "sites/target"), "Tasks after", null));
