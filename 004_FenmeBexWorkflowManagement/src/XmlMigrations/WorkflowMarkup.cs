@@ -92,7 +92,7 @@ namespace FenmeBex.WorkflowManagement.XmlMigrations
             foreach (XAttribute a in doc.Descendants().Where(e => e.Name.LocalName != "Template").SelectMany(e => e.Attributes())
                 .Where(a => a.Name.LocalName == "URL" || a.Name.LocalName.EndsWith("Href")))
                 a.Value = RenameFile(a.Value, oldName, newName);
-            return doc.Declaration + doc.ToString();
+            return (doc.Declaration != null ? doc.Declaration + Environment.NewLine : "") + doc.ToString();
         }
 
         /// <summary>
