@@ -8,6 +8,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
     using FenmeBex.WorkflowManagement.Workflows;
     using FenmeBex.WorkflowManagement.ZipPackage;
     using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
+    using FenmeBex.WorkflowMigrator.MigrateWorkflowWizard;
     using Xunit;
 
     /// <summary>
@@ -49,6 +50,14 @@ namespace FenmeBex.WorkflowMigrator.Tests
             return new WorkflowItemUploadOptions(target, null, Guid.Empty, Guid.Empty) { AssociatedListId = tasks, IsCloneContextNeeded = true };
         }
 
+        /// <summary>Migrates through the wizard's action, as the workflow wizard does.</summary>
+        static PageActionState Migrate(WorkflowItem workflow, WorkflowItemUploadOptions options)
+        {
+            ActionMigrateWorkflow action = new ActionMigrateWorkflow(workflow, options, null, false);
+            action.Run();
+            return action.RunResult;
+        }
+
         string TargetFile(string folder, string name)
         {
             return File.ReadAllText(Path.Combine(_standIn.Folder, "sites", "target", "Workflows", folder, name));
@@ -78,7 +87,9 @@ namespace FenmeBex.WorkflowMigrator.Tests
             WorkflowItem workflow = Source("Expense Approval");
             Guid tasks, history;
             WorkflowItemUploadOptions options = Options(out tasks, out history);
-            workflow.Upload(options);
+            // The target's Tasks list has no ApprovalState field for the item the workflow runs on.
+            Assert.Equal(PageActionState.SuccessWithWarning, Migrate(workflow, options));
+            Assert.Equal("ApprovalState", options.UnavailableFields.Single().InternalName);
 
             XElement association = XElement.Parse(TargetFile("Expense Approval", "Expense Approval.xoml.wfconfig.xml")).Element("Association");
             Assert.Equal(tasks, (Guid)association.Attribute("ListID"));
@@ -87,8 +98,6 @@ namespace FenmeBex.WorkflowMigrator.Tests
             Assert.Contains(tasks.ToString(), TargetFile("Expense Approval", "Expense Approval.xoml"));
             Assert.DoesNotContain(SourceTasks, TargetFile("Expense Approval", "Expense Approval.xoml"));
             Assert.Equal(workflow.Id, (Guid)TargetAssociations().Single(a => (string)a.Ancestors("List").Single().Attribute("Title") == "Tasks").Attribute("BaseId"));
-            // The target's Tasks list has no ApprovalState field for the item the workflow runs on.
-            Assert.Equal("ApprovalState", options.UnavailableFields.Single().InternalName);
 
             Assert.Throws<WorkflowAlreadyExistsException>(() => workflow.Upload(Options(out tasks, out history)));
             WorkflowItemUploadOptions rename = Options(out tasks, out history);
@@ -109,7 +118,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
             options.AssociatedListId = Guid.Empty;
             options.NewContentTypeId = "0x0101";
             options.WorkflowTitle = "Review";
-            Source("Contract Review").Upload(options);
+            Assert.Equal(PageActionState.Success, Migrate(Source("Contract Review"), options));
 
             XElement config = XElement.Parse(TargetFile("Review", "Review.xoml.wfconfig.xml"));
             Assert.Equal("0x0101", (string)config.Element("Template").Attribute("ContentTypeId"));
@@ -127,7 +136,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 "<ns0:LookupActivity ListId=\"{}{cf4edf14-e39b-4daf-8513-c8b806830c62}\" FieldName=\"ContractEnd\" x:Name=\"ID99\" /><ns0:LogToHistoryListActivity"));
             Guid tasks, history;
             WorkflowItemUploadOptions options = Options(out tasks, out history);
-            Source("Expense Approval").Upload(options);
+            Assert.Equal(PageActionState.SuccessWithWarning, Migrate(Source("Expense Approval"), options));
 
             WorkflowItemUploadOptions.UnavailableList missing = options.UnavailableLists.Single();
             Assert.Equal("Contracts", missing.Title);
