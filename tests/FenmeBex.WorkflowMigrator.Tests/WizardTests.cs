@@ -211,7 +211,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
         }
 
         [Fact]
-        public void CredentialsPageComesBackWhenTheTargetAsksForThem()
+        public void CredentialsPageComesBackWhenTheTargetAsksForThemAndAConsoleSiteLendsItsOwn()
         {
             OnUiThread(() =>
             {
@@ -231,6 +231,15 @@ namespace FenmeBex.WorkflowMigrator.Tests
                     Find<TextBox>(wizard, "textPassword").Text = "Pass@word1";
                     NextTo(wizard, wizard.PageSettings);
                     Assert.Equal(_standIn.Url("sites/secure"), wizard.TargetClientContext.Url.TrimEnd('/'));
+                }
+
+                // A console site given as the target (a drop on it) lends its stored credentials.
+                NodeSite site = new NodeSite("Secure", _standIn.Url("sites/secure"), "CONTOSO\\jdoe", "Pass@word1");
+                using (var wizard = new MigrateWorkflowWizard.Wizard(new MigratorConsole(), new[] { workflow }, site))
+                {
+                    wizard.Show();
+                    NextTo(wizard, wizard.PageSettings);
+                    Assert.False(wizard.PageTargetSiteCredentials.Visited);
                 }
             });
         }

@@ -264,7 +264,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
 
         /// <summary>
         /// If a refresh is already running, this call does nothing. Otherwise the grid and the Back
-        /// button are disabled until OnRunWorkerCompleted re-enables the grid.
+        /// button are disabled until OnRunWorkerCompleted re-enables them.
         /// </summary>
         private void RefreshData()
         {
@@ -358,6 +358,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
 
             panelRefreshStatus.Visible = false;
             dataGridView.Enabled = true;
+            Wizard.EnableBackButton(true);
         }
 
         #region [Event Handlers]
