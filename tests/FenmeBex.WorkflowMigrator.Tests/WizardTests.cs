@@ -211,6 +211,28 @@ namespace FenmeBex.WorkflowMigrator.Tests
         }
 
         [Fact]
+        public void FieldsMissingOnTheTargetListBringTheWarningsPageBack()
+        {
+            OnUiThread(() =>
+            {
+                // The target gets an Expenses list without the fields the workflow uses.
+                ClientContextEx target = Context("target");
+                target.Web.Lists.Add(new Microsoft.SharePoint.Client.ListCreationInformation { Title = "Expenses", TemplateType = 100 });
+                target.ExecuteQuery();
+
+                WorkflowItem workflow = Workflow(Context("source"), "Expense Approval");
+                using (var wizard = new MigrateWorkflowWizard.Wizard(new MigratorConsole(), new[] { workflow }, null))
+                {
+                    Run(wizard, "target");
+                    Assert.Equal(PageActions.ActionResult.SuccessWithWarnings, wizard.PageActions.Result);
+                    Find<Button>(wizard, "buttonNext").PerformClick();
+                    Assert.True(wizard.PageWarnings.Visible);
+                    NextTo(wizard, wizard.PageFinish);
+                }
+            });
+        }
+
+        [Fact]
         public void CredentialsPageComesBackWhenTheTargetAsksForThemAndAConsoleSiteLendsItsOwn()
         {
             OnUiThread(() =>
