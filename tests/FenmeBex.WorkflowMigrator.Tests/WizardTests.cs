@@ -211,6 +211,21 @@ namespace FenmeBex.WorkflowMigrator.Tests
         }
 
         [Fact]
+        public void ReusableWorkflowMigratesToATargetWithoutTheListItRunsOn()
+        {
+            OnUiThread(() =>
+            {
+                WorkflowItem workflow = Workflow(Context("source"), "Contract Review");
+                using (var wizard = new MigrateWorkflowWizard.Wizard(new MigratorConsole(), new[] { workflow }, null))
+                {
+                    Run(wizard, "target");
+                    Assert.Equal(PageActions.ActionResult.Success, wizard.PageActions.Result);
+                }
+                Assert.Contains(WorkflowManager.GetWorkflows(Context("target"), p => { }), w => w.Title == "Contract Review");
+            });
+        }
+
+        [Fact]
         public void FieldsMissingOnTheTargetListBringTheWarningsPageBack()
         {
             OnUiThread(() =>

@@ -213,7 +213,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
 				// more than once.
 				Wizard.PageActions.ClearInitialActions();
 
-				Guid associatedListId = (Guid)(comboAssociatedList.SelectedItem as DataRowView).Row[ColumnNames.ID];
+				Guid associatedListId = comboAssociatedList.Visible ? (Guid)(comboAssociatedList.SelectedItem as DataRowView).Row[ColumnNames.ID] : Guid.Empty;
 				WorkflowItemUploadOptions uploadOptions = new WorkflowItemUploadOptions(
 					ClientContext,
 					Wizard.LogFile,
