@@ -211,7 +211,44 @@ namespace FenmeBex.WorkflowMigrator.Tests
         }
 
         [Fact]
-        public void CredentialsPageComesBackWhenTheTargetAsksForThem()
+        public void ReusableWorkflowMigratesToATargetWithoutTheListItRunsOn()
+        {
+            OnUiThread(() =>
+            {
+                WorkflowItem workflow = Workflow(Context("source"), "Contract Review");
+                using (var wizard = new MigrateWorkflowWizard.Wizard(new MigratorConsole(), new[] { workflow }, null))
+                {
+                    Run(wizard, "target");
+                    Assert.Equal(PageActions.ActionResult.Success, wizard.PageActions.Result);
+                }
+                Assert.Contains(WorkflowManager.GetWorkflows(Context("target"), p => { }), w => w.Title == "Contract Review");
+            });
+        }
+
+        [Fact]
+        public void FieldsMissingOnTheTargetListBringTheWarningsPageBack()
+        {
+            OnUiThread(() =>
+            {
+                // The target gets an Expenses list without the fields the workflow uses.
+                ClientContextEx target = Context("target");
+                target.Web.Lists.Add(new Microsoft.SharePoint.Client.ListCreationInformation { Title = "Expenses", TemplateType = 100 });
+                target.ExecuteQuery();
+
+                WorkflowItem workflow = Workflow(Context("source"), "Expense Approval");
+                using (var wizard = new MigrateWorkflowWizard.Wizard(new MigratorConsole(), new[] { workflow }, null))
+                {
+                    Run(wizard, "target");
+                    Assert.Equal(PageActions.ActionResult.SuccessWithWarnings, wizard.PageActions.Result);
+                    Find<Button>(wizard, "buttonNext").PerformClick();
+                    Assert.True(wizard.PageWarnings.Visible);
+                    NextTo(wizard, wizard.PageFinish);
+                }
+            });
+        }
+
+        [Fact]
+        public void CredentialsPageComesBackWhenTheTargetAsksForThemAndAConsoleSiteLendsItsOwn()
         {
             OnUiThread(() =>
             {
@@ -231,6 +268,15 @@ namespace FenmeBex.WorkflowMigrator.Tests
                     Find<TextBox>(wizard, "textPassword").Text = "Pass@word1";
                     NextTo(wizard, wizard.PageSettings);
                     Assert.Equal(_standIn.Url("sites/secure"), wizard.TargetClientContext.Url.TrimEnd('/'));
+                }
+
+                // A console site given as the target (a drop on it) lends its stored credentials.
+                NodeSite site = new NodeSite("Secure", _standIn.Url("sites/secure"), "CONTOSO\\jdoe", "Pass@word1");
+                using (var wizard = new MigrateWorkflowWizard.Wizard(new MigratorConsole(), new[] { workflow }, site))
+                {
+                    wizard.Show();
+                    NextTo(wizard, wizard.PageSettings);
+                    Assert.False(wizard.PageTargetSiteCredentials.Visited);
                 }
             });
         }
