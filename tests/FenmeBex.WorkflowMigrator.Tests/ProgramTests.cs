@@ -60,7 +60,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
             string saved = File.Exists(Globals.SavedTreeFile) ? File.ReadAllText(Globals.SavedTreeFile) : null;
             try
             {
-                File.Delete(Globals.SavedTreeFile);
+                if (File.Exists(Globals.SavedTreeFile)) File.Delete(Globals.SavedTreeFile);
                 var first = Start();
                 var folder = new NodeFolder("Projects");
                 first.Nodes.First().AddChildNode(folder);
