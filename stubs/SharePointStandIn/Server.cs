@@ -687,7 +687,7 @@ namespace SharePointStandIn
 
         /// <summary>
         /// Keeps who wrote a file and when: from author.dll's meta_info (vti_author, vti_modifiedby,
-        /// vti_timelastmodified, e.g. "vti_modifiedby;SR|CONTOSO\\user") where it has them, else the
+        /// vti_timelastmodified, e.g. "vti_modifiedby;SR|CONTOSO\\user", backslash escapes undone) where it has them, else the
         /// signed-in user and now.
         /// </summary>
         static void RecordFile(WebData web, string url, XElement user, string metaInfo)
@@ -707,7 +707,7 @@ namespace SharePointStandIn
                 @"(?:vti_)?(author|modifiedby|timelastmodified)[^|;]*(?:;[A-Z]{2})?\|(?:[A-Z]{2}\|)?([^;\]]*)", RegexOptions.IgnoreCase))
             {
                 string key = m.Groups[1].Value.ToLowerInvariant();
-                string value = m.Groups[2].Value;
+                string value = Regex.Replace(m.Groups[2].Value, @"\\(.)", "$1");
                 DateTime time;
                 if (key == "author")
                     record.SetAttributeValue("Author", value);

@@ -60,6 +60,8 @@ namespace FenmeBex.WorkflowMigrator.Tests
             string saved = File.Exists(Globals.SavedTreeFile) ? File.ReadAllText(Globals.SavedTreeFile) : null;
             try
             {
+                // Starts from no saved tree, whatever a user's run left there.
+                File.Delete(Globals.SavedTreeFile);
                 var first = Start();
                 var folder = new NodeFolder("Projects");
                 first.Nodes.First().AddChildNode(folder);

@@ -70,9 +70,11 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
 		public override void InitializeEditingControl(int rowIndex, object
 			initialFormattedValue, System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle)
 		{
-			// Set the value of the editing control to the current cell value.
-			base.InitializeEditingControl(rowIndex, initialFormattedValue,
-				dataGridViewCellStyle);
+			// Set the value of the editing control to the current cell value. Mono's text box cell
+			// would put its own text box in place of this cell's editor, so it is skipped there.
+			if (Type.GetType("Mono.Runtime") == null)
+				base.InitializeEditingControl(rowIndex, initialFormattedValue,
+					dataGridViewCellStyle);
 			ContentTypeCellEditingControl ctrl = DataGridView.EditingControl as ContentTypeCellEditingControl;
 
 			// The editing control needs the target context to offer target content types, so the

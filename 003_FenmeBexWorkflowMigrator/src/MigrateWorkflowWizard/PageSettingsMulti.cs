@@ -299,7 +299,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
             {
                 // Finds the combo item whose ID matches the oldest history list. The query is lazy
                 // and is evaluated again for every grid row below.
-                var selected = HeaderHistoryList.Items.Cast<DataRowView>().Select(v => new { v = v, guid = (Guid)v.Row[PageSettingsCommon.ColumnNames.ID] })
+                var selected = ((DataTable)HeaderHistoryList.DataSource).DefaultView.Cast<DataRowView>().Select(v => new { v = v, guid = (Guid)v.Row[PageSettingsCommon.ColumnNames.ID] })
                     .Where(a => a.guid == oldestId)
                     .Select(a => a.v);
 
@@ -320,7 +320,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
             oldestId = PageSettingsCommon.GetOldestRowId(_tableTaskList);
             if (oldestId != Guid.Empty)
             {
-                var selected = HeaderTasksList.Items.Cast<DataRowView>().Select(v => new { v = v, guid = (Guid)v.Row[PageSettingsCommon.ColumnNames.ID] })
+                var selected = ((DataTable)HeaderTasksList.DataSource).DefaultView.Cast<DataRowView>().Select(v => new { v = v, guid = (Guid)v.Row[PageSettingsCommon.ColumnNames.ID] })
                     .Where(a => a.guid == oldestId)
                     .Select(a => a.v);
 
