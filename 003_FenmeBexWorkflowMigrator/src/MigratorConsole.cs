@@ -926,7 +926,7 @@ namespace FenmeBex.WorkflowMigrator
 						// The singular or plural question is chosen by the number of selected
 						// items.
 						string s = node.Control.SelectedWorkflows.Count() == 1 ?
-										Resources.StrDeleteWorkflowQuestion : Resources.StrDeleteWorkflowsQuestion;
+										string.Format(Resources.StrDeleteWorkflowQuestion, node.Control.SelectedWorkflows.First().Title) : Resources.StrDeleteWorkflowsQuestion;
 
 						if (MessageBox.Show(Window
 							, s
@@ -1028,7 +1028,7 @@ namespace FenmeBex.WorkflowMigrator
 						var node = ActiveNode as NodeLists;
 
 						string s = node.Control.SelectedLists.Count() == 1 ?
-										Resources.StrDeleteListQuestion : Resources.StrDeleteListsQuestion;
+										string.Format(Resources.StrDeleteListQuestion, node.Control.SelectedLists.First().Title) : Resources.StrDeleteListsQuestion;
 
 						if (MessageBox.Show(Window
 							, s
@@ -1127,7 +1127,7 @@ namespace FenmeBex.WorkflowMigrator
 						var node = ActiveNode as NodeContentTypes;
 
 						string s = node.Control.SelectedContentTypes.Count() == 1 ?
-										Resources.StrDeleteContentTypeQuestion : Resources.StrDeleteContentTypesQuestion;
+										string.Format(Resources.StrDeleteContentTypeQuestion, node.Control.SelectedContentTypes.First().Title) : Resources.StrDeleteContentTypesQuestion;
 
 						if (MessageBox.Show(Window
 							, s
