@@ -354,6 +354,12 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
                     }
                 }
             }
+            // Mono's combo column gives its data source to new cells only, so the rows made in
+            // Activated get the list names as their items.
+            foreach (DataGridViewRow row in dataGridView.Rows)
+                foreach (DataGridViewComboBoxCell cell in row.Cells.OfType<DataGridViewComboBoxCell>().Where(c => c.DataSource == null))
+                    cell.Items.AddRange(((DataTable)((DataGridViewComboBoxColumn)cell.OwningColumn).DataSource).Rows.Cast<DataRow>()
+                        .Select(r => r[PageSettingsCommon.ColumnNames.DisplayName]).ToArray());
             dataGridView.ResumeLayout();
 
             panelRefreshStatus.Visible = false;
