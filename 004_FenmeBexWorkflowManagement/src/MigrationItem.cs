@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using FenmeBex.WorkflowManagement.ZipPackage;
 
 namespace FenmeBex.WorkflowManagement
@@ -17,6 +18,18 @@ namespace FenmeBex.WorkflowManagement
     public abstract class MigrationItem
     {
         internal abstract void SaveToPackage(PackageFolder folder);
+
+        /// <summary>
+        /// The name with the first " (n)" suffix that none of the taken names has.
+        /// </summary>
+        internal static string UniqueName(string name, IEnumerable<string> taken)
+        {
+            HashSet<string> set = new HashSet<string>(taken, StringComparer.OrdinalIgnoreCase);
+            int i = 1;
+            while (set.Contains(name + " (" + i + ")"))
+                i++;
+            return name + " (" + i + ")";
+        }
     }
 
     /// <summary>

@@ -170,15 +170,6 @@ namespace FenmeBex.WorkflowManagement.ContentTypes
         {
             return ParentId + "00" + Guid.NewGuid().ToString("N").ToUpper();
         }
-
-        internal static string UniqueName(string name, IEnumerable<string> taken)
-        {
-            HashSet<string> set = new HashSet<string>(taken, StringComparer.OrdinalIgnoreCase);
-            int i = 1;
-            while (set.Contains(name + " (" + i + ")"))
-                i++;
-            return name + " (" + i + ")";
-        }
     }
 
     public class ContentTypeItemCollection : List<ContentTypeItem>

@@ -235,7 +235,7 @@ namespace FenmeBex.WorkflowManagement.Lists
                             break;
                         case MigrationItemAlreadyExists.Rename:
                         case MigrationItemAlreadyExists.AddSuffix:
-                            title = ContentTypeItem.UniqueName(title, lists.Select(l => l.Title));
+                            title = UniqueName(title, lists.Select(l => l.Title));
                             break;
                         default:
                             throw new MigrationItemAlreadyExistsException(title, this);
