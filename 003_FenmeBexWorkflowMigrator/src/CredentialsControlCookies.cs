@@ -34,12 +34,7 @@ namespace FenmeBex.WorkflowMigrator
 
         private void webBrowser_Navigated(object sender, WebBrowserNavigatedEventArgs e)
         {
-            // Sign-in pages live on other hosts or under /_login, /_trust, /_layouts, as in
-            // ClaimsWebAuth; only a page of the site itself means the sign-in is done.
-            if (Cookies != null || e.Url == null
-                || Uri.Compare(e.Url, siteUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) != 0
-                || !e.Url.AbsolutePath.StartsWith(siteUri.AbsolutePath, StringComparison.OrdinalIgnoreCase)
-                || e.Url.AbsolutePath.Contains("/_"))
+            if (Cookies != null || !ClaimsWebAuth.IsSitePage(siteUri, e.Url))
             {
                 return;
             }

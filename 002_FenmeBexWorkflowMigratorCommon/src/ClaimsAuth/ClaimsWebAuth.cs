@@ -48,11 +48,7 @@ namespace FenmeBex.WorkflowMigrator.Common.ClaimsAuth
 
         private void browser_Navigated(object sender, WebBrowserNavigatedEventArgs e)
         {
-            // Sign-in pages live on other hosts or under /_login, /_trust, /_layouts; only a page
-            // of the site itself means the sign-in is done.
-            if (e.Url == null || Uri.Compare(e.Url, _siteUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) != 0
-                || !e.Url.AbsolutePath.StartsWith(_siteUri.AbsolutePath, StringComparison.OrdinalIgnoreCase)
-                || e.Url.AbsolutePath.Contains("/_"))
+            if (!IsSitePage(_siteUri, e.Url))
             {
                 return;
             }
@@ -62,6 +58,17 @@ namespace FenmeBex.WorkflowMigrator.Common.ClaimsAuth
             {
                 _form.DialogResult = DialogResult.OK;
             }
+        }
+
+        /// <summary>
+        /// Whether the browser is back on a page of the site, which means the sign-in is done.
+        /// Sign-in pages live on other hosts or under /_login, /_trust, /_layouts.
+        /// </summary>
+        public static bool IsSitePage(Uri site, Uri page)
+        {
+            return page != null && Uri.Compare(page, site, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0
+                && page.AbsolutePath.StartsWith(site.AbsolutePath, StringComparison.OrdinalIgnoreCase)
+                && !page.AbsolutePath.Contains("/_");
         }
 
         /// <summary>
