@@ -82,6 +82,19 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 Assert.Contains("Expense Report", Names(Web(s, "sites/target"), "ContentTypes", "Name"));
                 Assert.True(File.Exists(Path.Combine(s.Folder, "sites/target/Lists/Expenses/Attachments/1/receipt.txt")));
                 Assert.Equal("Expense Approval", ((ActionMigrateWorkflow)list.NextActions.Single()).WorkflowItem.Title);
+
+                // Contracts' content type gets a new id; its reusable workflow is bound to that one.
+                ListItem contracts = ListManager.GetLists(Context(s, "sites/source"), null).Single(l => l.Title == "Contracts");
+                list = new ActionMigrateList(contracts, null, new ListItemUploadOptions(Context(s, "sites/target"), contracts.Title, null), false);
+                new ActionMigrateContentType(contracts, new ContentTypeUploadOptions(list.Options.TargetSiteContext, null) { IsCloneContextNeeded = true }, false) { NextActions = new PageActionBase[] { list } }.Run();
+                list.Run();
+                ActionMigrateWorkflow review = (ActionMigrateWorkflow)list.NextActions.Single();
+                review.Run();
+                Assert.Equal(PageActionState.Success, review.RunResult);
+                string contract = (string)Web(s, "sites/target").Element("ContentTypes").Elements().Single(c => (string)c.Attribute("Name") == "Contract").Attribute("ID");
+                Assert.NotEqual(contracts.ContentTypes.Single().ContentTypeId, contract);
+                Assert.Contains("ContentTypeId=\"" + contract + "\"", File.ReadAllText(Path.Combine(s.Folder, "sites/target/Workflows/Contract Review/Contract Review.xoml.wfconfig.xml")));
+                Assert.Contains("Contract Review", Names(TargetList(s, "Contracts"), "WorkflowAssociations", "Name"));
             }
         }
 

@@ -366,7 +366,8 @@ namespace FenmeBex.WorkflowManagement.Workflows
 
         /// <summary>
         /// The content type a reusable workflow is published for on the target: the chosen one,
-        /// or its own, copied there when asked and missing.
+        /// or its own, copied there when asked and missing, else the target's one of its name
+        /// (the list wizard copies a list's content types under new ids).
         /// </summary>
         string PrepareContentType(ClientContextEx ctx, ContentTypeCollection contentTypes, WorkflowItemUploadOptions options)
         {
@@ -380,6 +381,9 @@ namespace FenmeBex.WorkflowManagement.Workflows
                 options.AddMessage(String.Format("Content type '{0}' was copied to the target site.", ReusableContentType.Title));
                 return ContentTypeId;
             }
+            ContentType sameName = ReusableContentType == null ? null : contentTypes.FirstOrDefault(c => c.Name == ReusableContentType.Title);
+            if (sameName != null)
+                return sameName.Id.ToString();
             throw new WorkflowPublishException(String.Format("Content type {0} does not exist on the target site.", ContentTypeId), null);
         }
     }
