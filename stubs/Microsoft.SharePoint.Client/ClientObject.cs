@@ -153,16 +153,6 @@ namespace Microsoft.SharePoint.Client
             return Child<T>("(" + Path + ")[" + position + "]");
         }
 
-        public int Count
-        {
-            get { return Items.Count; }
-        }
-
-        public T this[int index]
-        {
-            get { return Items[index]; }
-        }
-
         List<T> Items
         {
             get

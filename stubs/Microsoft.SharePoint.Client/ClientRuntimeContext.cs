@@ -8,9 +8,9 @@
 // runs one on another web than the context's):
 //   Query Path [Depth (child levels, -1 all)] [Inherit="true" (also the parent webs)] - copies
 //   Add Path [AutoId="ID"] + new child elements - appends under the one element at Path
-//   Set Path + <Values a="v"/> - sets attributes;  Replace Path + element;  Delete Path
+//   Delete Path
 //   Webs (child webs), Site, CurrentUser, FormatDateTime Value Format
-//   Files Folder, ReadFile Path, WriteFile Path (base64 text), DeleteFile Path (site-relative)
+//   Files Folder, WriteFile Path (base64 text), DeleteFile Path (site-relative)
 // The web XML is laid out as stubs/SharePointStandIn/SampleSites/sites/source/web.xml shows
 // (Users, Fields, ContentTypes, Lists/List with Fields, ContentTypes, Items, WorkflowAssociations;
 // Files keeps each file's Author, ModifiedBy, Created, TimeLastModified). Answers add a web
@@ -34,9 +34,7 @@ namespace Microsoft.SharePoint.Client
 
     public enum ClientAuthenticationMode
     {
-        Default,
-        FormsAuthentication,
-        Anonymous
+        Default
     }
 
     public partial class WebRequestExecutor

@@ -48,7 +48,6 @@ namespace Microsoft.SharePoint.Client
         public ListItem AddItem(ListItemCreationInformation info)
         {
             ListItem item = Create<ListItem>(Context, WebUrl, Path + "/Items");
-            item.IsNew = true;
             item.ListRootFolder = GetString("RootFolder");
             return item;
         }
@@ -180,8 +179,6 @@ namespace Microsoft.SharePoint.Client
 
     public partial class FieldLink : ClientObject
     {
-        public Guid Id { get { return GetGuid("ID"); } }
-        public string Name { get { return GetString("Name"); } }
     }
 
     public partial class FieldLinkCollection : ClientObjectCollection<FieldLink>
@@ -217,7 +214,6 @@ namespace Microsoft.SharePoint.Client
     {
         readonly Dictionary<string, object> _changes = new Dictionary<string, object>();
 
-        internal bool IsNew { get; set; }
         internal string ListRootFolder { get; set; }
 
         public AttachmentCollection AttachmentFiles
@@ -237,22 +233,19 @@ namespace Microsoft.SharePoint.Client
 
         public object this[string fieldName]
         {
-            get { return FieldValues[fieldName]; }
             set { _changes[fieldName] = value; }
         }
 
-        /// <summary>Adds a new item (with the next ID) or sets the changed values.</summary>
+        /// <summary>Adds the item made by its list's AddItem, with the next ID.</summary>
         public void Update()
         {
-            XElement values = new XElement(IsNew ? "Item" : "Values",
+            XElement values = new XElement("Item",
                 _changes.Select(c => new XAttribute(c.Key, c.Value is DateTime ? ((DateTime)c.Value).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) : Convert.ToString(c.Value, CultureInfo.InvariantCulture))),
-                IsNew ? new XElement("Attachments") : null);
-            Context.Queue(Operation(IsNew ? "Add" : "Set", new XAttribute("Path", Path), IsNew ? new XAttribute("AutoId", "ID") : null, values), r =>
+                new XElement("Attachments"));
+            Context.Queue(Operation("Add", new XAttribute("Path", Path), new XAttribute("AutoId", "ID"), values), r =>
             {
                 SetLoaded(r);
-                if (IsNew)
-                    Path += "/Item[@ID='" + GetString("ID") + "']";
-                IsNew = false;
+                Path += "/Item[@ID='" + GetString("ID") + "']";
             });
             _changes.Clear();
         }

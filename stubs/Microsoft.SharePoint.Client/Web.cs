@@ -7,7 +7,6 @@ namespace Microsoft.SharePoint.Client
 
     public enum ListTemplateType
     {
-        GenericList = 100,
         DocumentLibrary = 101,
         Tasks = 107,
         WorkflowHistory = 140
@@ -94,8 +93,6 @@ namespace Microsoft.SharePoint.Client
         {
             _value = value;
         }
-
-        public string StringValue { get { return _value; } }
 
         public override string ToString()
         {

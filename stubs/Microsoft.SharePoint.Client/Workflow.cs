@@ -1,6 +1,6 @@
 // Stand-in for the SharePoint client object model: the members the migration engine calls for
 // SharePoint Designer workflows - the files and folders of a web folder, and the workflow
-// associations of a web, list or content type, kept as WorkflowAssociation elements under it
+// associations of a web or list, kept as WorkflowAssociation elements under it
 // (directly, or inside a WorkflowAssociations element). See ClientRuntimeContext.cs.
 namespace Microsoft.SharePoint.Client
 {
@@ -48,14 +48,6 @@ namespace Microsoft.SharePoint.Client
         }
     }
 
-    public partial class ContentType
-    {
-        public WorkflowAssociationCollection WorkflowAssociations
-        {
-            get { return WorkflowAssociationCollection.Under(this); }
-        }
-    }
-
     /// <summary>A folder; its Path is its URL relative to the web.</summary>
     public partial class Folder : ClientObject
     {
@@ -91,11 +83,6 @@ namespace Microsoft.SharePoint.Client
 
         /// <summary>The login name of the user who last wrote the file.</summary>
         public string ModifiedByLoginName { get { return GetString("ModifiedBy"); } }
-
-        public void DeleteObject()
-        {
-            Context.Queue(Operation("DeleteFile", new XAttribute("Path", Path)), null);
-        }
     }
 
     /// <summary>The sub-folders (Folder elements) of a folder listing.</summary>
@@ -145,15 +132,12 @@ namespace Microsoft.SharePoint.Client.Workflow
 
     public partial class WorkflowAssociation : ClientObject
     {
-        public Guid Id { get { return GetGuid("Id"); } }
         public string Name { get { return GetString("Name"); } }
         /// <summary>The id of the workflow template (its BaseID).</summary>
         public Guid BaseId { get { return GetGuid("BaseId"); } }
         public bool AllowManual { get { return GetBool("AllowManual"); } }
         public bool AutoStartCreate { get { return GetBool("AutoStartCreate"); } }
         public bool AutoStartChange { get { return GetBool("AutoStartChange"); } }
-        public DateTime Created { get { return GetDate("Created"); } }
-        public DateTime Modified { get { return GetDate("Modified"); } }
 
         public void DeleteObject()
         {

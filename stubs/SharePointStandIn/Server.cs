@@ -2,8 +2,8 @@
 // serves the webs kept under a data folder (one folder per web, named by its URL path, holding
 // web.xml and the web's files) on http://127.0.0.1:<port>/ only, and answers the stand-in client
 // library (client.svc/ProcessQuery, see stubs/Microsoft.SharePoint.Client/ClientRuntimeContext.cs),
-// author.dll (get document, put document, create url-directories), plain GET/PUT of files, and a
-// sign-in form for claims-only webs. Every change is written to disk at once.
+// author.dll (get document, put document, create url-directories), and a sign-in form for
+// claims-only webs. Every change is written to disk at once.
 namespace SharePointStandIn
 {
     using System;
@@ -157,22 +157,6 @@ namespace SharePointStandIn
                 ProcessQuery(ctx, web, user, body);
             else if (req.HttpMethod == "POST" && rest.Equals("_vti_bin/_vti_aut/author.dll", StringComparison.OrdinalIgnoreCase))
                 AuthorDll(ctx, web, user, body);
-            else if (req.HttpMethod == "PUT")
-            {
-                if (!CanWrite(user) || IsWebFile(web, rest))
-                {
-                    Send(ctx.Response, 403, "text/plain", Encoding.UTF8.GetBytes("Access denied."));
-                    return;
-                }
-                string file = FilePath(web, rest);
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllBytes(file, body);
-                RecordFile(web, rest, user, null);
-                Save(web);
-                Send(ctx.Response, 201, "text/plain", new byte[0]);
-            }
-            else if (rest.Length > 0 && File.Exists(FilePath(web, rest)) && !IsWebFile(web, rest))
-                Send(ctx.Response, 200, "application/octet-stream", File.ReadAllBytes(FilePath(web, rest)));
             else if (rest.Length == 0)
                 Send(ctx.Response, 200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes("<html><head><title>" + HttpUtility.HtmlEncode((string)web.Doc.Root.Attribute("Title")) + "</title></head><body></body></html>"));
             else
@@ -456,7 +440,7 @@ namespace SharePointStandIn
             Send(ctx.Response, 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(response.ToString(SaveOptions.DisableFormatting)));
         }
 
-        static readonly string[] Changes = { "Add", "Set", "Replace", "Delete", "WriteFile", "DeleteFile" };
+        static readonly string[] Changes = { "Add", "Delete", "WriteFile", "DeleteFile" };
 
         void Run(XElement op, WebData web, XElement user, HttpListenerRequest req, XElement result)
         {
@@ -489,20 +473,6 @@ namespace SharePointStandIn
                         parent.Add(added);
                         result.Add(Copy(added, -1, web, req));
                     }
-                    break;
-                case "Set":
-                    foreach (XElement e in Many(web, path))
-                    {
-                        foreach (XAttribute a in op.Elements("Values").Attributes())
-                            e.SetAttributeValue(a.Name, a.Value);
-                        result.Add(Copy(e, 0, web, req));
-                    }
-                    break;
-                case "Replace":
-                    XElement old = Single(web, path);
-                    XElement replacement = new XElement(op.Elements().First());
-                    old.ReplaceWith(replacement);
-                    result.Add(Copy(replacement, -1, web, req));
                     break;
                 case "Delete":
                     foreach (XElement e in Many(web, path))
@@ -546,14 +516,6 @@ namespace SharePointStandIn
                         result.Add(new XElement("Folder", new XAttribute("Name", Path.GetFileName(d)), new XAttribute("ServerRelativeUrl", ServerUrl(web, d))));
                     foreach (string f in Directory.GetFiles(folder).Where(f => f != Path.Combine(web.Folder, WebFile)).OrderBy(f => f))
                         result.Add(FileElement(web, f));
-                    break;
-                case "ReadFile":
-                    string read = FilePath(web, path);
-                    if (!File.Exists(read) || IsWebFile(web, path))
-                        throw new OperationException("ServerException", "File Not Found.");
-                    XElement fe = FileElement(web, read);
-                    fe.Value = Convert.ToBase64String(File.ReadAllBytes(read));
-                    result.Add(fe);
                     break;
                 case "WriteFile":
                     string write = FilePath(web, path);
