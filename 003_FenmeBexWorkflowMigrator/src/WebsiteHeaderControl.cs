@@ -23,7 +23,7 @@ namespace FenmeBex.WorkflowMigrator
 
         /// <summary>
         /// ctx is null when there is no connection; otherwise its Web and Web.CurrentUser are
-        /// loaded.
+        /// loaded here when they aren't yet (a cookie sign-in connects without a query).
         /// </summary>
         public void UpdateHeader(string nodeTitle, ClientContextEx ctx)
         {
@@ -33,6 +33,12 @@ namespace FenmeBex.WorkflowMigrator
                 labelUrl.Text = string.Empty;
                 labelUser.Text = string.Empty;
                 return;
+            }
+            if (!ctx.Web.IsPropertyAvailable("Title") || !ctx.Web.CurrentUser.IsPropertyAvailable("LoginName"))
+            {
+                ctx.Load(ctx.Web);
+                ctx.Load(ctx.Web.CurrentUser);
+                ctx.ExecuteQuery();
             }
             labelTitle.Text = nodeTitle;
             labelUrl.Text = string.Format("{0} - {1}", ctx.Web.Title, ctx.Url);

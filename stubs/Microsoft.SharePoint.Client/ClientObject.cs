@@ -78,6 +78,12 @@ namespace Microsoft.SharePoint.Client
             Element = e;
         }
 
+        /// <summary>A load brings all of an object's properties.</summary>
+        public bool IsPropertyAvailable(string propertyName)
+        {
+            return Element != null;
+        }
+
         XElement Loaded
         {
             get

@@ -2,9 +2,12 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using FenmeBex.DesktopConsole;
+using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
 using Xunit;
 
 namespace FenmeBex.WorkflowMigrator.Tests
@@ -126,7 +129,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
         }
 
         [Fact]
-        public void RefusedSignInShowsTheCredentialsForm()
+        public void RefusedSignInShowsTheCredentialsFormAndItsSignInConnects()
         {
             using (var standIn = new StandIn())
             {
@@ -145,6 +148,26 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 form.Controls["textPassword"].Text = "Pass@word1";
                 ((Button)form.Controls["buttonLogin"]).PerformClick();
                 Pump(() => site.IsConnected && !site.IsConnectingInProgress);
+
+                // The browser's part: the sign-in form's cookie, handed on as webBrowser_Navigated does.
+                var signIn = (HttpWebRequest)WebRequest.Create(standIn.Url("_login") + "?ReturnUrl=%2Fsites%2Fclaims");
+                signIn.Method = "POST";
+                signIn.ContentType = "application/x-www-form-urlencoded";
+                signIn.AllowAutoRedirect = false;
+                signIn.CookieContainer = new CookieContainer();
+                using (var body = new StreamWriter(signIn.GetRequestStream()))
+                    body.Write("user=alice&password=Alice%401");
+                var browser = Find<CredentialsControlCookies>(claims.Control);
+                using (var answer = (HttpWebResponse)signIn.GetResponse())
+                    typeof(CredentialsControlCookies).GetProperty("Cookies").SetValue(browser, answer.Cookies);
+                ((EventHandler)typeof(CredentialsControlCookies).GetField("Login", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(browser))(browser, EventArgs.Empty);
+                var header = Find<WebsiteHeaderControl>(claims.Control);
+                Pump(() => claims.IsConnected && header.Controls["labelUrl"].Text != "");
+                Assert.Equal("Claims Site - " + standIn.Url("sites/claims"), header.Controls["labelUrl"].Text);
+                Assert.EndsWith("alice", header.Controls["labelUser"].Text);
+                // Back on the site, with or without the site's trailing slash.
+                Assert.True(ClaimsWebAuth.IsSitePage(new Uri(standIn.Url("sites/claims") + "/"), new Uri(standIn.Url("sites/claims"))));
+                Assert.False(ClaimsWebAuth.IsSitePage(new Uri(standIn.Url("sites/claims")), new Uri(standIn.Url("sites/claimsother"))));
                 ((Form)console.Window).Dispose();
             }
         }

@@ -67,7 +67,7 @@ namespace FenmeBex.WorkflowMigrator.Common.ClaimsAuth
         public static bool IsSitePage(Uri site, Uri page)
         {
             return page != null && Uri.Compare(page, site, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0
-                && page.AbsolutePath.StartsWith(site.AbsolutePath, StringComparison.OrdinalIgnoreCase)
+                && (page.AbsolutePath.TrimEnd('/') + "/").StartsWith(site.AbsolutePath.TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase)
                 && !page.AbsolutePath.Contains("/_");
         }
 
