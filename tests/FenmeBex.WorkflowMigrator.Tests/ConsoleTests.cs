@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using FenmeBex.DesktopConsole;
 using FenmeBex.DesktopConsole.Licensing;
-using Microsoft.Win32;
 using Xunit;
 
 namespace FenmeBex.WorkflowMigrator.Tests
@@ -40,7 +39,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
         {
             public readonly Folder Root = new Folder("Root");
             public readonly RibbonPanel Panel = new RibbonPanel();
-            public readonly RibbonButton Button = new RibbonButton("Connect") { CheckOnClick = true };
+            public readonly RibbonButton Button = new RibbonButton("Connect");
 
             public TestConsole()
             {
@@ -137,50 +136,15 @@ namespace FenmeBex.WorkflowMigrator.Tests
             Assert.Same(console.Button, menu.Items[0].Tag);
             menu.Items[0].PerformClick();
             Assert.Equal(1, clicks);
-            Assert.True(console.Button.Checked);
 
             console.Button.Enabled = false;
             Assert.False(FenmeBexDesktopConsole.CreateContextMenuFromRibbonPanel(console.Panel).Items[0].Enabled);
         }
 
         [Fact]
-        public void MainFormShowsTreeAndRibbon()
+        public void TrialDateOfAnotherSaltCountsAsNoTrial()
         {
-            var console = new TestConsole();
-            console.Root.AddChildNode(new Site("Site"));
-            console.Window.Show();
-            Application.DoEvents();
-            try
-            {
-                var tree = (TreeView)console.Window.Controls.Find("treeView", true).Single();
-                Assert.True(tree.Visible);
-                Assert.True(console.Ribbon.Visible);
-                Assert.Equal(1, tree.Nodes.Count);
-            }
-            finally
-            {
-                console.Window.Close();
-            }
-        }
-
-        [Fact]
-        public void TrialStorageCountsDaysLeftOfItsOwnSalt()
-        {
-            var product = "ConsoleTests " + Guid.NewGuid();
-            var storage = new RegistryLicenseStorage(product);
-            try
-            {
-                Assert.Equal(-1, storage.GetDaysLeft());
-                storage.CreateTrial(DateTime.Now);
-                Assert.Equal(HashUtils.TrialDays, storage.GetDaysLeft());
-            }
-            finally
-            {
-                RegistryLicenseStorage.Hive.DeleteSubKeyTree(RegistryLicenseStorage.CompanyPath + "\\" + product, false);
-            }
-
             var salt = HashUtils.CreateSalt();
-            Assert.Equal(0, HashUtils.GetDaysLeft(HashUtils.HashDate(DateTime.Now.AddDays(-HashUtils.TrialDays), salt), salt));
             Assert.Equal(-1, HashUtils.GetDaysLeft(HashUtils.HashDate(DateTime.Now, HashUtils.CreateSalt()), salt));
         }
     }

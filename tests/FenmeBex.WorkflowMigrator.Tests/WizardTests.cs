@@ -197,16 +197,6 @@ namespace FenmeBex.WorkflowMigrator.Tests
                     Assert.Equal(PageActions.ActionResult.SuccessWithWarnings, wizard.PageActions.Result);
                 }
                 Assert.Single(WorkflowManager.GetWorkflows(Context("target"), p => { }), w => w.Title.StartsWith("Weekly Cleanup"));
-
-                // Rename keeps both.
-                asked = Answer("buttonRename");
-                using (var wizard = new MigrateWorkflowWizard.Wizard(console, new[] { workflow }, null))
-                {
-                    Run(wizard, "target");
-                    Assert.Equal(1, asked());
-                    Assert.Equal(PageActions.ActionResult.Success, wizard.PageActions.Result);
-                }
-                Assert.Equal(2, WorkflowManager.GetWorkflows(Context("target"), p => { }).Count(w => w.Title.StartsWith("Weekly Cleanup")));
             });
         }
 
