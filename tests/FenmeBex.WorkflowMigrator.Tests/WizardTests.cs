@@ -150,17 +150,21 @@ namespace FenmeBex.WorkflowMigrator.Tests
         }
 
         /// <summary>
-        /// Shows the wizard, picks the target site by URL and goes through the settings to the
-        /// actions page, which it leaves once the actions have ended.
+        /// Shows the wizard, picks the target site by URL and goes through the settings (running
+        /// settings on settingsPage when given) to the actions page, which it leaves once the
+        /// actions have ended.
         /// </summary>
-        void Run(MigrateWizard.Wizard wizard, string target, Action settings = null)
+        void Run(MigrateWizard.Wizard wizard, string target, Control settingsPage = null, Action settings = null)
         {
             wizard.Show();
             NextTo(wizard, wizard.PageTargetSite);
             Find<TextBox>(wizard.PageTargetSite, "textUrl").Text = _standIn.Url("sites/" + target);
-            NextTo(wizard, wizard.PageActions);
-            if (settings != null)
+            if (settingsPage != null)
+            {
+                NextTo(wizard, settingsPage);
                 settings();
+            }
+            NextTo(wizard, wizard.PageActions);
             Button next = Find<Button>(wizard, "buttonNext");
             Pump(() => next.Enabled);
         }
@@ -292,7 +296,14 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 Func<int> asked = Answer("buttonCancel");
                 using (var wizard = new MigrateListWizard.Wizard(console, lists, null))
                 {
-                    Run(wizard, "target");
+                    // The grid's first title, in edit from the start, keeps its value when the edit ends.
+                    Run(wizard, "target", wizard.PageSettings, () =>
+                    {
+                        DataGridView grid = Find<DataGridView>(wizard.PageSettings, "dataGrid");
+                        Pump(() => grid.Rows.Count == 2);
+                        grid.EndEdit();
+                        Assert.Equal(lists.Select(l => l.Title), grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+                    });
                     Assert.Equal(1, asked());
                     Assert.Equal(PageActions.ActionResult.Cancelled, wizard.PageActions.Result);
                     Assert.All(wizard.PageActions.Actions.Where(a => lists.Any(l => l.Title == a.Name)), a => Assert.Equal(PageActionState.Cancelled, a.State));

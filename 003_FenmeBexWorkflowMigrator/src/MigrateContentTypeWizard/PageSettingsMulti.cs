@@ -175,6 +175,8 @@ namespace FenmeBex.WorkflowMigrator.MigrateContentTypeWizard
             dataGrid.Rows.Add(Items.Length);
 
             UpdateControls();
+            // The first cell went into edit (EditOnEnter) while still empty; it shows its value now.
+            dataGrid.RefreshEdit();
 
             panelControls.Enabled = true;
             panelRefreshStatus.Visible = false;

@@ -202,6 +202,8 @@ namespace FenmeBex.WorkflowMigrator.MigrateListWizard
             dataGrid.Rows.Add(Items.Length);
 
             UpdateControls();
+            // The first cell went into edit (EditOnEnter) while still empty; it shows its value now.
+            dataGrid.RefreshEdit();
 
             panelControls.Enabled = true;
             panelRefreshStatus.Visible = false;
