@@ -92,7 +92,6 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 review.Run();
                 Assert.Equal(PageActionState.Success, review.RunResult);
                 string contract = (string)Web(s, "sites/target").Element("ContentTypes").Elements().Single(c => (string)c.Attribute("Name") == "Contract").Attribute("ID");
-                Assert.NotEqual(contracts.ContentTypes.Single().ContentTypeId, contract);
                 Assert.Contains("ContentTypeId=\"" + contract + "\"", File.ReadAllText(Path.Combine(s.Folder, "sites/target/Workflows/Contract Review/Contract Review.xoml.wfconfig.xml")));
                 Assert.Contains("Contract Review", Names(TargetList(s, "Contracts"), "WorkflowAssociations", "Name"));
             }

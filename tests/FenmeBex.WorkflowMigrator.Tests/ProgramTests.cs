@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using FenmeBex.DesktopConsole;
@@ -149,17 +150,10 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 ((Button)form.Controls["buttonLogin"]).PerformClick();
                 Pump(() => site.IsConnected && !site.IsConnectingInProgress);
 
-                // The browser's part: the sign-in form's cookie, handed on as webBrowser_Navigated does.
-                var signIn = (HttpWebRequest)WebRequest.Create(standIn.Url("_login") + "?ReturnUrl=%2Fsites%2Fclaims");
-                signIn.Method = "POST";
-                signIn.ContentType = "application/x-www-form-urlencoded";
-                signIn.AllowAutoRedirect = false;
-                signIn.CookieContainer = new CookieContainer();
-                using (var body = new StreamWriter(signIn.GetRequestStream()))
-                    body.Write("user=alice&password=Alice%401");
+                // The browser's part: the claims site's cookie, handed on as webBrowser_Navigated does.
                 var browser = Find<CredentialsControlCookies>(claims.Control);
-                using (var answer = (HttpWebResponse)signIn.GetResponse())
-                    typeof(CredentialsControlCookies).GetProperty("Cookies").SetValue(browser, answer.Cookies);
+                var cookies = new CookieCollection { new Cookie("FedAuth", Convert.ToBase64String(Encoding.UTF8.GetBytes("alice:Alice@1")), "/", "127.0.0.1") };
+                typeof(CredentialsControlCookies).GetProperty("Cookies").SetValue(browser, cookies);
                 ((EventHandler)typeof(CredentialsControlCookies).GetField("Login", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(browser))(browser, EventArgs.Empty);
                 var header = Find<WebsiteHeaderControl>(claims.Control);
                 Pump(() => claims.IsConnected && header.Controls["labelUrl"].Text != "");

@@ -150,9 +150,8 @@ namespace FenmeBex.WorkflowMigrator.Tests
         }
 
         /// <summary>
-        /// Shows the wizard, picks the target site by URL and goes through the settings (running
-        /// settings on settingsPage when given) to the actions page, which it leaves once the
-        /// actions have ended.
+        /// Shows the wizard, picks the target site by URL and goes through the settings (settings
+        /// runs on settingsPage) to the actions page, which it leaves once the actions have ended.
         /// </summary>
         void Run(MigrateWizard.Wizard wizard, string target, Control settingsPage = null, Action settings = null)
         {
