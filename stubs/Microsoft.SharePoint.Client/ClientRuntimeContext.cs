@@ -9,7 +9,7 @@
 //   Query Path [Depth (child levels, -1 all)] [Inherit="true" (also the parent webs)] - copies
 //   Add Path [AutoId="ID"] + new child elements - appends under the one element at Path
 //   Delete Path
-//   Webs (child webs), Site, CurrentUser, FormatDateTime Value Format
+//   Webs (child webs), Site, CurrentUser, FormatDateTime Value
 //   Files Folder, WriteFile Path (base64 text), DeleteFile Path (site-relative)
 // The web XML is laid out as stubs/SharePointStandIn/SampleSites/sites/source/web.xml shows
 // (Users, Fields, ContentTypes, Lists/List with Fields, ContentTypes, Items, WorkflowAssociations;
@@ -26,7 +26,6 @@ namespace Microsoft.SharePoint.Client
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using System.Linq;
     using System.Linq.Expressions;
     using System.Net;
     using System.Text;
@@ -90,24 +89,11 @@ namespace Microsoft.SharePoint.Client
         }
 
         /// <summary>
-        /// Queues the object's load; a retrieval that names a client object (e.g. w => w.Webs)
-        /// loads that object too. All attributes are always loaded.
+        /// Queues the object's load; all attributes are always loaded.
         /// </summary>
         public void Load<T>(T clientObject, params Expression<Func<T, object>>[] retrievals) where T : ClientObject
         {
             Queue(clientObject.CreateLoadOperation(), clientObject.SetLoaded);
-            foreach (var retrieval in retrievals)
-            {
-                Expression body = retrieval.Body;
-                while (body.NodeType == ExpressionType.Convert)
-                    body = ((UnaryExpression)body).Operand;
-                if (body is MemberExpression && typeof(ClientObject).IsAssignableFrom(body.Type))
-                {
-                    ClientObject child = retrieval.Compile()(clientObject) as ClientObject;
-                    if (child != null)
-                        Queue(child.CreateLoadOperation(), child.SetLoaded);
-                }
-            }
         }
 
         public IEnumerable<T> LoadQuery<T>(ClientObjectCollection<T> clientObjects) where T : ClientObject, new()

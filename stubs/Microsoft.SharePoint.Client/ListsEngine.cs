@@ -240,7 +240,7 @@ namespace Microsoft.SharePoint.Client
         public void Update()
         {
             XElement values = new XElement("Item",
-                _changes.Select(c => new XAttribute(c.Key, c.Value is DateTime ? ((DateTime)c.Value).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) : Convert.ToString(c.Value, CultureInfo.InvariantCulture))),
+                _changes.Select(c => new XAttribute(c.Key, Convert.ToString(c.Value, CultureInfo.InvariantCulture))),
                 new XElement("Attachments"));
             Context.Queue(Operation("Add", new XAttribute("Path", Path), new XAttribute("AutoId", "ID"), values), r =>
             {

@@ -160,7 +160,7 @@ namespace Microsoft.SharePoint.Client.Utilities
         public static ClientResult<string> FormatDateTime(ClientRuntimeContext context, Web web, DateTime datetime, DateTimeFormat format)
         {
             ClientResult<string> result = new ClientResult<string>();
-            XElement op = web.Operation("FormatDateTime", new XAttribute("Value", datetime.ToUniversalTime().ToString("o", CultureInfo.InvariantCulture)), new XAttribute("Format", format));
+            XElement op = web.Operation("FormatDateTime", new XAttribute("Value", datetime.ToUniversalTime().ToString("o", CultureInfo.InvariantCulture)));
             context.Queue(op, r => result.Value = r.Value);
             return result;
         }

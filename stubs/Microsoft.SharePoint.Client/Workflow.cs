@@ -11,12 +11,10 @@ namespace Microsoft.SharePoint.Client
 
     public partial class Web
     {
-        /// <summary>A folder of this web; the URL is server-relative, or relative to the web.</summary>
+        /// <summary>A folder of this web; the URL is relative to the web.</summary>
         public Folder GetFolderByServerRelativeUrl(string serverRelativeUrl)
         {
-            string web = new Uri(Context.Url).AbsolutePath.TrimEnd('/');
-            string url = serverRelativeUrl.StartsWith(web + "/", StringComparison.OrdinalIgnoreCase) ? serverRelativeUrl.Substring(web.Length + 1) : serverRelativeUrl;
-            return Child<Folder>(url.Trim('/'));
+            return Child<Folder>(serverRelativeUrl.Trim('/'));
         }
 
         public WorkflowAssociationCollection WorkflowAssociations
@@ -55,11 +53,6 @@ namespace Microsoft.SharePoint.Client
         public string ServerRelativeUrl { get { return GetString("ServerRelativeUrl"); } }
         public FolderCollection Folders { get { return Child<FolderCollection>(Path); } }
         public FileCollection Files { get { return Child<FileCollection>(Path); } }
-
-        protected internal override XElement CreateLoadOperation()
-        {
-            return Operation("Files", new XAttribute("Folder", Path));
-        }
 
         /// <summary>The folder element is made from the listing that shows it exists.</summary>
         protected internal override void SetLoaded(XElement result)

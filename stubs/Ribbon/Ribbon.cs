@@ -35,7 +35,7 @@ namespace System.Windows.Forms
             _body.Dock = DockStyle.Fill;
             Controls.Add(_body);
             Controls.Add(_header);
-            Tabs = new RibbonCollection<RibbonTab>(TabInserted, TabRemoved);
+            Tabs = new RibbonCollection<RibbonTab>(TabInserted, null);
         }
 
         public bool CaptionBarVisible { get; set; }
@@ -87,8 +87,7 @@ namespace System.Windows.Forms
             _body.Controls.Clear();
             foreach (var t in Tabs)
                 t.Header.Checked = t == tab;
-            if (tab != null)
-                _body.Controls.Add(tab.Body);
+            _body.Controls.Add(tab.Body);
         }
 
         private void TabInserted(int index, RibbonTab tab)
@@ -97,13 +96,6 @@ namespace System.Windows.Forms
             tab.Header.Click += (s, e) => ShowTab(tab);
             if (_activeTab == null)
                 ShowTab(tab);
-        }
-
-        private void TabRemoved(RibbonTab tab)
-        {
-            _header.Items.Remove(tab.Header);
-            if (_activeTab == tab)
-                ShowTab(Tabs.Count > 0 ? Tabs[0] : null);
         }
     }
 
@@ -115,8 +107,7 @@ namespace System.Windows.Forms
         public RibbonTab()
         {
             Panels = new RibbonCollection<RibbonPanel>(
-                (i, p) => { Body.Controls.Add(p.Box); Body.Controls.SetChildIndex(p.Box, i); },
-                p => Body.Controls.Remove(p.Box));
+                (i, p) => { Body.Controls.Add(p.Box); Body.Controls.SetChildIndex(p.Box, i); }, null);
         }
 
         public string Text
@@ -130,7 +121,8 @@ namespace System.Windows.Forms
 
     /// <summary>
     /// Ordered list that tells its owner of every item put in or taken out, so the WinForms
-    /// controls underneath follow it.
+    /// controls underneath follow it. Only the orb's menu has items taken out (removed is null
+    /// for the others).
     /// </summary>
     internal class RibbonCollection<T> : Collection<T>
     {
@@ -154,18 +146,6 @@ namespace System.Windows.Forms
             var item = this[index];
             base.RemoveItem(index);
             _removed(item);
-        }
-
-        protected override void SetItem(int index, T item)
-        {
-            RemoveItem(index);
-            InsertItem(index, item);
-        }
-
-        protected override void ClearItems()
-        {
-            while (Count > 0)
-                RemoveItem(Count - 1);
         }
     }
 }

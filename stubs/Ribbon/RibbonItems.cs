@@ -60,14 +60,7 @@ namespace System.Windows.Forms
 
         public string Text
         {
-            get { return Control != null ? Control.Text : MenuItem.Text; }
-            set
-            {
-                if (Control != null)
-                    Control.Text = value;
-                else
-                    MenuItem.Text = value;
-            }
+            get { return Control.Text; }
         }
 
         public Image Image
@@ -92,8 +85,6 @@ namespace System.Windows.Forms
                 _checked = value;
                 if (Control != null)
                     ((CheckBox)Control).Checked = value;
-                else
-                    ((ToolStripMenuItem)MenuItem).Checked = value;
             }
         }
 
@@ -105,8 +96,6 @@ namespace System.Windows.Forms
                 _enabled = value;
                 if (Control != null)
                     Control.Enabled = value;
-                else
-                    MenuItem.Enabled = value;
             }
         }
 
@@ -118,8 +107,6 @@ namespace System.Windows.Forms
                 _visible = value;
                 if (Control != null)
                     Control.Visible = value;
-                else
-                    MenuItem.Visible = value;
             }
         }
 
@@ -137,8 +124,6 @@ namespace System.Windows.Forms
                 _toolTip = value;
                 if (Control != null)
                     ToolTips.SetToolTip(Control, value);
-                else
-                    MenuItem.ToolTipText = value;
             }
         }
 

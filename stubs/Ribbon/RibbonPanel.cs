@@ -18,8 +18,7 @@ namespace System.Windows.Forms
             Box.Controls.Add(_row);
             Box.Controls.Add(_title);
             Items = new RibbonCollection<RibbonItem>(
-                (i, item) => { _row.Controls.Add(item.Control); _row.Controls.SetChildIndex(item.Control, i); },
-                item => _row.Controls.Remove(item.Control));
+                (i, item) => { _row.Controls.Add(item.Control); _row.Controls.SetChildIndex(item.Control, i); }, null);
         }
 
         /// <summary>

@@ -196,7 +196,6 @@ namespace SharePointStandIn
                     return false;
                 }
                 ctx.Response.AddHeader("X-Forms_Based_Auth_Required", login);
-                ctx.Response.AddHeader("X-Forms_Based_Auth_Return_Url", ctx.Request.Url.AbsoluteUri);
                 Send(ctx.Response, 403, "text/plain", Encoding.UTF8.GetBytes("403 FORBIDDEN"));
                 return false;
             }
@@ -420,7 +419,7 @@ namespace SharePointStandIn
                         }
                         if (users[url] == null)
                             throw new OperationException("ServerUnauthorizedAccessException", "Access denied. You do not have permission to perform this action or access this resource.");
-                        Run(op, target, users[url], ctx.Request, result);
+                        Run(op, target, users[url], result);
                         response.Add(result);
                     }
                     catch (Exception ex)
@@ -442,7 +441,7 @@ namespace SharePointStandIn
 
         static readonly string[] Changes = { "Add", "Delete", "WriteFile", "DeleteFile" };
 
-        void Run(XElement op, WebData web, XElement user, HttpListenerRequest req, XElement result)
+        void Run(XElement op, WebData web, XElement user, XElement result)
         {
             string name = op.Name.LocalName;
             string path = (string)op.Attribute("Path");
@@ -460,7 +459,7 @@ namespace SharePointStandIn
                     int depth = (int?)op.Attribute("Depth") ?? 0;
                     for (WebData w = web; w != null; w = (bool?)op.Attribute("Inherit") == true ? Parent(w) : null)
                         foreach (XElement e in w.Doc.XPathSelectElements(path))
-                            result.Add(Copy(e, depth, w, req));
+                            result.Add(Copy(e, depth, w));
                     break;
                 case "Add":
                     XElement parent = Single(web, path);
@@ -471,7 +470,7 @@ namespace SharePointStandIn
                         if (autoId != null)
                             added.SetAttributeValue(autoId, 1 + parent.Elements(e.Name).Select(x => (int?)x.Attribute(autoId) ?? 0).DefaultIfEmpty(0).Max());
                         parent.Add(added);
-                        result.Add(Copy(added, -1, web, req));
+                        result.Add(Copy(added, -1, web));
                     }
                     break;
                 case "Delete":
@@ -491,7 +490,7 @@ namespace SharePointStandIn
                     foreach (string dir in ChildWebs(web.Folder))
                     {
                         WebData child = LoadWeb(dir.Substring(_root.Length).Replace(Path.DirectorySeparatorChar, '/'));
-                        result.Add(Copy(child.Doc.Root, 0, child, req));
+                        result.Add(Copy(child.Doc.Root, 0, child));
                     }
                     break;
                 case "Site":
@@ -501,11 +500,9 @@ namespace SharePointStandIn
                     result.Add(new XElement("Site", new XAttribute("Url", BaseUrl.TrimEnd('/') + top.Url), new XAttribute("ServerRelativeUrl", top.Url)));
                     break;
                 case "CurrentUser":
-                    result.Add(Copy(user, 0, web, req));
+                    result.Add(Copy(user, 0, web));
                     break;
                 case "FormatDateTime":
-                    if ((string)op.Attribute("Format") != "ISO8601")
-                        throw new OperationException("ServerException", "Unknown format " + (string)op.Attribute("Format"));
                     result.Value = DateTime.Parse((string)op.Attribute("Value"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
                     break;
                 case "Files":
@@ -565,11 +562,11 @@ namespace SharePointStandIn
         /// A copy to send: children to the given depth (-1 all), no passwords; a web root gets its
         /// URLs, a list its ItemCount.
         /// </summary>
-        XElement Copy(XElement e, int depth, WebData web, HttpListenerRequest req)
+        XElement Copy(XElement e, int depth, WebData web)
         {
             XElement c = new XElement(e.Name, e.Attributes().Where(a => a.Name != "Password"));
             if (depth != 0)
-                c.Add(e.Nodes().Select(n => n is XElement ? (XNode)Copy((XElement)n, depth - 1, web, req) : n is XText ? new XText(((XText)n).Value) : null));
+                c.Add(e.Nodes().Select(n => n is XElement ? (XNode)Copy((XElement)n, depth - 1, web) : n is XText ? new XText(((XText)n).Value) : null));
             if (e == web.Doc.Root)
             {
                 c.SetAttributeValue("ServerRelativeUrl", web.Url);
