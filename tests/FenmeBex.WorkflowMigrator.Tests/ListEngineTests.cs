@@ -7,6 +7,7 @@ namespace FenmeBex.WorkflowMigrator.Tests
     using FenmeBex.WorkflowManagement;
     using FenmeBex.WorkflowManagement.ContentTypes;
     using FenmeBex.WorkflowManagement.Lists;
+    using FenmeBex.WorkflowManagement.Workflows;
     using FenmeBex.WorkflowManagement.ZipPackage;
     using FenmeBex.WorkflowMigrator.Common.ClaimsAuth;
     using FenmeBex.WorkflowMigrator.MigrateContentTypeWizard;
@@ -94,6 +95,10 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 string contract = (string)Web(s, "sites/target").Element("ContentTypes").Elements().Single(c => (string)c.Attribute("Name") == "Contract").Attribute("ID");
                 Assert.Contains("ContentTypeId=\"" + contract + "\"", File.ReadAllText(Path.Combine(s.Folder, "sites/target/Workflows/Contract Review/Contract Review.xoml.wfconfig.xml")));
                 Assert.Contains("Contract Review", Names(TargetList(s, "Contracts"), "WorkflowAssociations", "Name"));
+
+                // Asked to copy its content type, it takes the target's "Contract" of another id too.
+                review.WorkflowItem.Upload(new WorkflowItemUploadOptions(Context(s, "sites/target"), null, Guid.Empty, Guid.Empty) { IsCopyContentType = true, WorkflowTitle = "Contract Review B" });
+                Assert.Contains("ContentTypeId=\"" + contract + "\"", File.ReadAllText(Path.Combine(s.Folder, "sites/target/Workflows/Contract Review B/Contract Review B.xoml.wfconfig.xml")));
             }
         }
 

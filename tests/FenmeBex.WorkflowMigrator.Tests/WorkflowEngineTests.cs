@@ -172,6 +172,11 @@ namespace FenmeBex.WorkflowMigrator.Tests
         public void DeletesAWorkflowWithItsAssociation()
         {
             ClientContextEx source = Connect("sites/source");
+            // A copy in its own site under a new name is another template: deleting it leaves the original's association.
+            Source("Expense Approval").Upload(new WorkflowItemUploadOptions(source, null, Guid.Empty, Guid.Empty) { AssociatedListId = new Guid(SourceExpenses), WorkflowTitle = "Expense Approval B" });
+            WorkflowManager.DeleteWorkflow(source, "Expense Approval B", null);
+            Assert.Contains(XElement.Load(Path.Combine(_standIn.Folder, "sites", "source", "web.xml")).Descendants("WorkflowAssociation"), a => (string)a.Attribute("Name") == "Expense Approval");
+
             WorkflowManager.DeleteWorkflow(source, "Expense Approval", null);
 
             Assert.DoesNotContain("Expense Approval", WorkflowManager.GetWorkflows(source, null).Select(w => w.Title));

@@ -217,7 +217,6 @@ namespace FenmeBex.WorkflowManagement.Workflows
                 options.OnUpdateProgress(30);
 
                 string title = String.IsNullOrEmpty(options.WorkflowTitle) ? Title : options.WorkflowTitle;
-                Guid baseId = Id;
                 if (existing.Contains(title, StringComparer.OrdinalIgnoreCase))
                 {
                     switch (options.AlreadyExistsAction)
@@ -235,13 +234,15 @@ namespace FenmeBex.WorkflowManagement.Workflows
                             while (existing.Contains(title + " " + n, StringComparer.OrdinalIgnoreCase))
                                 n++;
                             title = title + " " + n;
-                            baseId = Guid.NewGuid();
                             options.AddMessage(String.Format("Workflow was renamed to '{0}'.", title));
                             break;
                         default:
                             throw new WorkflowAlreadyExistsException(title, this);
                     }
                 }
+
+                // A copy under another title is another template.
+                Guid baseId = title == Title ? Id : Guid.NewGuid();
 
                 // Source list id -> target list id.
                 Dictionary<Guid, Guid> map = new Dictionary<Guid, Guid>();
@@ -366,8 +367,8 @@ namespace FenmeBex.WorkflowManagement.Workflows
 
         /// <summary>
         /// The content type a reusable workflow is published for on the target: the chosen one,
-        /// or its own, copied there when asked and missing, else the target's one of its name
-        /// (the list wizard copies a list's content types under new ids).
+        /// or its own, else the target's one of its name (the list wizard copies a list's content
+        /// types under new ids), else its own copied there when asked.
         /// </summary>
         string PrepareContentType(ClientContextEx ctx, ContentTypeCollection contentTypes, WorkflowItemUploadOptions options)
         {
@@ -375,15 +376,15 @@ namespace FenmeBex.WorkflowManagement.Workflows
                 return options.NewContentTypeId;
             if (String.IsNullOrEmpty(ContentTypeId) || contentTypes.Any(c => c.Id.ToString() == ContentTypeId))
                 return ContentTypeId;
+            ContentType sameName = ReusableContentType == null ? null : contentTypes.FirstOrDefault(c => c.Name == ReusableContentType.Title);
+            if (sameName != null)
+                return sameName.Id.ToString();
             if (options.IsCopyContentType && ReusableContentType != null)
             {
                 ReusableContentType.Upload(new ContentTypeUploadOptions(ctx, options.LogFile) { AlreadyExistsAction = MigrationItemAlreadyExists.Skip, IsCopyOnSameId = true });
                 options.AddMessage(String.Format("Content type '{0}' was copied to the target site.", ReusableContentType.Title));
                 return ContentTypeId;
             }
-            ContentType sameName = ReusableContentType == null ? null : contentTypes.FirstOrDefault(c => c.Name == ReusableContentType.Title);
-            if (sameName != null)
-                return sameName.Id.ToString();
             throw new WorkflowPublishException(String.Format("Content type {0} does not exist on the target site.", ContentTypeId), null);
         }
     }
