@@ -620,6 +620,7 @@ namespace FenmeBex.WorkflowMigrator
 						}
 						catch
 						{
+							throw;
 						}
 					}
 					catch

@@ -132,12 +132,14 @@ namespace FenmeBex.WorkflowMigrator
             finally
             {
                 // The final callback needs the control's handle, so this polls every 500 ms until
-                // it exists, blocking the pool thread meanwhile.
-                while (!Control.IsHandleCreated)
+                // it exists, blocking the pool thread meanwhile; a disposed control ends the refresh.
+                while (!Control.IsHandleCreated && !Control.IsDisposed)
                 {
                     Trace.WriteLine("Control handle is not created.", "NodeContentTypes.RefreshDataImpl");
                     Thread.Sleep(500);
                 }
+                if (Control.IsDisposed)
+                    IsRefreshInProgress = false;
 
                 BeginInvoke(
                 new Action(
@@ -445,11 +447,12 @@ namespace FenmeBex.WorkflowMigrator
                     ThreadPool.QueueUserWorkItem(
                         o =>
                         {
+                            Package package = null;
                             try
                             {
                                 // The package is built and written entirely on the pool thread.
                                 // Only progress and messages go back to the control.
-                                var package = new Package();
+                                package = new Package();
 
                                 package.SaveProgress +=
                                     (v, a) =>
@@ -477,7 +480,7 @@ namespace FenmeBex.WorkflowMigrator
 
                                             Control.UpdateInProgress(false);
 
-                                            bool single = Control.SelectedContentTypes.Count() == 1;
+                                            bool single = packages.Length == 1;
                                             // The words come from resources in lower case, and the
                                             // next line capitalises the first letter.
                                             string msg = string.Format("{0} {1} {2}.",
@@ -516,6 +519,8 @@ namespace FenmeBex.WorkflowMigrator
                             }
                             finally
                             {
+                                if (package != null)
+                                    package.Dispose();
                                 // Hides the progress panel after both success and failure. This is
                                 // skipped if the control was disposed meanwhile.
                                 Invoke(

@@ -237,9 +237,9 @@ namespace FenmeBex.WorkflowMigrator
 										if (Control.IsDisposed)
 											return;
 										Control.UpdateInProgress(false);
-										// This re-reads the current selection, so the wording
-										// follows what is selected now, not what was saved.
-										var forOne = Control.SelectedLists.Count() == 1;
+										// The wording follows what was saved, not what is
+										// selected now.
+										var forOne = packages.Length == 1;
 										var msg = string.Format("{0} {1} {2}.", forOne ? Resources.StrList : Resources.StrLists, forOne ? Resources.StrPastOne : Resources.StrPastMultiple, Resources.StrSaved.ToLower());
 										MessageBox.Show(Console.Window, msg, Console.Title, MessageBoxButtons.OK, MessageBoxIcon.Information);
 									}));
@@ -328,12 +328,14 @@ namespace FenmeBex.WorkflowMigrator
 			finally
 			{
 				// BeginInvoke needs a window handle, so the worker waits in 500 ms steps until the
-				// control has one. This loop has no time limit.
-				while (!Control.IsHandleCreated)
+				// control has one, or is disposed, which ends the refresh.
+				while (!Control.IsHandleCreated && !Control.IsDisposed)
 				{
 					Trace.WriteLine("Control handle is not created.", "NodeLists.RefreshDataImpl");
 					Thread.Sleep(500);
 				}
+				if (Control.IsDisposed)
+					IsRefreshInProgress = false;
 				BeginInvoke((Action)(() =>
 					{
 						try

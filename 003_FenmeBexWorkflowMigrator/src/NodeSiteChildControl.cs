@@ -131,7 +131,7 @@ namespace FenmeBex.WorkflowMigrator
         /// </summary>
         private void header_Paint(object sender, PaintEventArgs e)
         {
-            ControlPaint.DrawBorder(e.Graphics, e.ClipRectangle, SystemColors.ActiveBorder, ButtonBorderStyle.Solid);
+            ControlPaint.DrawBorder(e.Graphics, ((Control)sender).ClientRectangle, SystemColors.ActiveBorder, ButtonBorderStyle.Solid);
         }
 
         /// <summary>

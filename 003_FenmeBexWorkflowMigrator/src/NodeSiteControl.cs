@@ -42,6 +42,8 @@ namespace FenmeBex.WorkflowMigrator {
 
 				if (c is CredentialsControlCookies || c is CredentialsControlUsername) {
 					Controls.Remove(c);
+					// Disposed once the event that led here, maybe its own Login, has returned.
+					BeginInvoke((MethodInvoker)c.Dispose);
 					continue;
 				}
 

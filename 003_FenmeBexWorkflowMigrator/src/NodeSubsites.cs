@@ -87,13 +87,15 @@ namespace FenmeBex.WorkflowMigrator
             }
             finally
             {
-                // BeginInvoke needs a window handle, so this waits for one, checking every 500 ms
-                // with no upper bound.
-                while (Control.IsHandleCreated == false)
+                // BeginInvoke needs a window handle, so this waits for one, checking every 500 ms,
+                // unless the control is disposed meanwhile; the refresh then just ends.
+                while (Control.IsHandleCreated == false && Control.IsDisposed == false)
                 {
                     Trace.WriteLine("Control handle is not created.", "NodeSubsites.RefreshDataImpl");
                     System.Threading.Thread.Sleep(500);
                 }
+                if (Control.IsDisposed)
+                    IsRefreshInProgress = false;
 
                 BeginInvoke(() =>
                 {

@@ -88,12 +88,14 @@ namespace FenmeBex.WorkflowMigrator
             finally
             {
                 // BeginInvoke needs a window handle, so this polls every 500 ms until one exists.
-                // If it never does, the thread waits forever.
-                while (!Control.IsHandleCreated)
+                // A control disposed meanwhile gets none; the refresh then just ends.
+                while (!Control.IsHandleCreated && !Control.IsDisposed)
                 {
                     Trace.WriteLine("Control handle is not created.", "NodeWorkflows.RefreshDataImpl");
                     Thread.Sleep(500);
                 }
+                if (Control.IsDisposed)
+                    IsRefreshInProgress = false;
 
                 BeginInvoke((Action)(() =>
                 {
@@ -256,9 +258,10 @@ namespace FenmeBex.WorkflowMigrator
                     WorkflowItem[] packages = Control.SelectedWorkflows.ToArray();
                     ThreadPool.QueueUserWorkItem((o) =>
                     {
+                        Package package = null;
                         try
                         {
-                            Package package = new Package();
+                            package = new Package();
                             package.SaveProgress += (v, a) => BeginInvoke((Action)(() => Control.UpdateInProgress(true, Resources.StrSaving, a.PercentDone)));
                             package.Workflows.AddRange(packages);
                             package.Save(dlg.FileName);
@@ -269,7 +272,7 @@ namespace FenmeBex.WorkflowMigrator
                                     return;
                                 Control.UpdateInProgress(show: false);
 
-                                bool single = Control.SelectedWorkflows.Count() == 1;
+                                bool single = packages.Length == 1;
                                 string msg = string.Format("{0} {1} {2}.",
                                     single ? Resources.StrWorkflow : Resources.StrWorkflows,
                                     single ? Resources.StrPastOne : Resources.StrPastMultiple,
@@ -291,6 +294,8 @@ namespace FenmeBex.WorkflowMigrator
                         }
                         finally
                         {
+                            if (package != null)
+                                package.Dispose();
                             // Runs after both the success and the error dialogs, so progress is
                             // hidden in every case.
                             Invoke((Action)(() =>

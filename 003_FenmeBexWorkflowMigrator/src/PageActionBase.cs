@@ -37,10 +37,8 @@ namespace FenmeBex.WorkflowMigrator
             _logFile = logFile;
             RunResult = PageActionState.Waiting;
 
-            // The id is read before the increment, in two separate steps, so two actions created
-            // at the same time can share an id.
-            _actionId = _actionIdNext;
-            Interlocked.Increment(ref _actionIdNext);
+            // The id is taken and the counter moved on in one step, so each action has its own id.
+            _actionId = Interlocked.Increment(ref _actionIdNext) - 1;
 
             WriteLog("Action created: '{1}', '{0}'", GetType().FullName, _displayName);
         }
@@ -198,9 +196,11 @@ namespace FenmeBex.WorkflowMigrator
                     break;
             }
 
-            if (ch != null)
+            // Read once, so a handler removed meanwhile on another thread leaves a usable copy.
+            DeploymentActionRunActionComplete handler = ch;
+            if (handler != null)
             {
-                ch(this, new PageActionCompletedEventArgs(RunResult));
+                handler(this, new PageActionCompletedEventArgs(RunResult));
             }
         }
 

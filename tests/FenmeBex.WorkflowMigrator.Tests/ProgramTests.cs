@@ -125,6 +125,13 @@ namespace FenmeBex.WorkflowMigrator.Tests
                 Assert.Contains(site.Nodes, n => n is NodeLists);
                 Assert.Contains(site.Nodes, n => n is NodeSubsites);
                 Assert.Contains(site.Nodes, n => n is NodeContentTypes);
+
+                // A node whose control is closed while it refreshes ends the refresh.
+                NodeWorkflows workflows = site.Nodes.OfType<NodeWorkflows>().Single();
+                Pump(() => !workflows.IsRefreshInProgress);
+                workflows.RefreshData();
+                workflows.Control.Dispose();
+                Pump(() => !workflows.IsRefreshInProgress);
                 ((Form)console.Window).Dispose();
             }
         }

@@ -300,6 +300,14 @@ namespace FenmeBex.WorkflowMigrator.Tests
                     {
                         DataGridView grid = Find<DataGridView>(wizard.PageSettings, "dataGrid");
                         Pump(() => grid.Rows.Count == 2);
+                        // Back again while the grid, shown a second time, is still loading.
+                        Button back = Find<Button>(wizard, "buttonBack");
+                        back.PerformClick();
+                        NextTo(wizard, wizard.PageSettings);
+                        back.PerformClick();
+                        Assert.True(wizard.PageTargetSite.Visible);
+                        NextTo(wizard, wizard.PageSettings);
+                        Pump(() => grid.Rows.Count == 2);
                         grid.EndEdit();
                         Assert.Equal(lists.Select(l => l.Title), grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
                     });
@@ -320,11 +328,60 @@ namespace FenmeBex.WorkflowMigrator.Tests
                     .Single(c => c.Title == "Expense Report");
                 using (var wizard = new MigrateContentTypeWizard.Wizard(new MigratorConsole(), new[] { contentType }, null))
                 {
-                    Run(wizard, "target");
+                    // Options made for a first target are not taken for a second one, chosen on going back.
+                    Run(wizard, "source", wizard.PageSettings, () =>
+                    {
+                        Button next = Find<Button>(wizard, "buttonNext");
+                        Pump(() => next.Enabled);
+                        Find<Button>(wizard, "buttonBack").PerformClick();
+                        Find<TextBox>(wizard.PageTargetSite, "textUrl").Text = _standIn.Url("sites/target");
+                        NextTo(wizard, wizard.PageSettings);
+                        Assert.False(next.Enabled);
+                    });
                     Assert.Equal(PageActions.ActionResult.Success, wizard.PageActions.Result);
                     NextTo(wizard, wizard.PageFinish);
                 }
                 Assert.Contains(ContentTypeManager.GetContentTypes(Context("target"), p => { }).Cast<ContentTypeItem>(), c => c.Title == "Expense Report");
+            });
+        }
+
+        [Fact]
+        public void SettingsPagesShowAFailedLoadAndStayInvalid()
+        {
+            OnUiThread(() =>
+            {
+                MigratorConsole console = new MigratorConsole();
+                ListItem[] lists = ListManager.GetLists(Context("source"), p => { }).Cast<ListItem>()
+                    .Where(l => l.Title == "Expenses" || l.Title == "Contracts").ToArray();
+                ContentTypeItem contentType = ContentTypeManager.GetContentTypes(Context("source"), p => { }).Cast<ContentTypeItem>()
+                    .Single(c => c.Title == "Expense Report");
+                foreach (MigrateWizard.Wizard wizard in new MigrateWizard.Wizard[] {
+                    new MigrateListWizard.Wizard(console, lists.Take(1).ToArray(), null),
+                    new MigrateListWizard.Wizard(console, lists, null),
+                    new MigrateContentTypeWizard.Wizard(console, new[] { contentType }, null) })
+                using (wizard)
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    // The target site is gone by the time its settings page loads.
+                    Control settings = (Control)wizard.GetType().GetProperty("PageSettings").GetValue(wizard);
+                    settings.VisibleChanged += delegate { if (settings.Visible) wizard.TargetClientContext = Context("gone"); };
+                    int shown = 0;
+                    timer.Tick += delegate
+                    {
+                        foreach (Form message in Application.OpenForms.Cast<Form>().Where(f => f != wizard && f.Text == wizard.Text).ToList())
+                        {
+                            shown++;
+                            message.Close();
+                        }
+                    };
+                    timer.Start();
+                    wizard.Show();
+                    NextTo(wizard, wizard.PageTargetSite);
+                    Find<TextBox>(wizard.PageTargetSite, "textUrl").Text = _standIn.Url("sites/target");
+                    NextTo(wizard, settings);
+                    Pump(() => shown == 1 && !Find<Panel>(settings, "panelRefreshStatus").Visible);
+                    Assert.False(Find<Button>(wizard, "buttonNext").Enabled);
+                }
             });
         }
     }

@@ -69,6 +69,10 @@ namespace FenmeBex.WorkflowMigrator.MigrateContentTypeWizard
                 if (String.IsNullOrEmpty(textListTitle.Text))
                     return false;
 
+                // Options made for an earlier target stay until the running refresh replaces them.
+                if (backgroundWorkerRefresh.IsBusy)
+                    return false;
+
                 return base.IsDataValid;
             }
         }
@@ -102,7 +106,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateContentTypeWizard
                 return;
 
             // The controls stay disabled until the worker completes. IsDataValid is also false
-            // while Options is null, so the page cannot be left early.
+            // while the worker runs, so the page cannot be left early.
             panelControls.Enabled = false;
             panelRefreshStatus.Visible = true;
             Wizard.ValidatePage(this);
@@ -130,6 +134,14 @@ namespace FenmeBex.WorkflowMigrator.MigrateContentTypeWizard
 
         private void backgroundWorkerRefresh_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            // A failed refresh is shown and drops the options, so the page stays invalid until a
+            // later refresh succeeds.
+            if (e.Error != null)
+            {
+                Options = null;
+                MessageBox.Show(this, e.Error.Message, Wizard.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+
             // This runs on the UI thread after DoWork, so it is the place to fill the text box.
             UpdateControls();
 

@@ -86,7 +86,8 @@ namespace FenmeBex.WorkflowMigrator.MigrateContentTypeWizard
         {
             get
             {
-                if (_options == null)
+                // Options made for an earlier target stay until the running refresh replaces them.
+                if (_options == null || backgroundWorkerRefresh.IsBusy)
                     return false;
 
                 // A missing or non-string title in any row makes the page invalid.
@@ -169,6 +170,14 @@ namespace FenmeBex.WorkflowMigrator.MigrateContentTypeWizard
 
         private void backgroundWorkerRefresh_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            // A failed refresh is shown and drops the options, so the page stays invalid until a
+            // later refresh succeeds.
+            if (e.Error != null)
+            {
+                _options = null;
+                MessageBox.Show(this, e.Error.Message, Wizard.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+
             // The grid is rebuilt with one empty row per item, which UpdateControls then fills by
             // index.
             dataGrid.Rows.Clear();

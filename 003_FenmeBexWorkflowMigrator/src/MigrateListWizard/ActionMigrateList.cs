@@ -102,6 +102,12 @@ namespace FenmeBex.WorkflowMigrator.MigrateListWizard {
 					this.WriteLog("Associated worklfows: {0}", items.Count);
 					List<PageActionBase> nextActions = new List<PageActionBase>();
 					foreach (WorkflowItem wi in items) {
+						// Only workflows of a selected kind are queued, get a context or take a
+						// place in the shared set.
+						if (!((wi.IsReusable && this.Options.IsCopyReusableWorkflows)
+							|| (wi.WorkflowType == WorkflowTemplateType.List && this.Options.IsCopyListWorkflows))) {
+							continue;
+						}
 						// The set is shared between actions and may be null; when present, a
 						// workflow id is queued only once across all lists, under a lock.
 						if (this.WorkflowsAlreadyCopied != null) {
@@ -118,13 +124,8 @@ namespace FenmeBex.WorkflowMigrator.MigrateListWizard {
 						WorkflowItemUploadOptions options = new WorkflowItemUploadOptions((ClientContextEx)this.Options.TargetSiteContext.Clone(), this._logFile, Guid.Empty, Guid.Empty);
 						options.IsCopyContentType = false;
 						options.AssociatedListId = targetListId;
-						// The action is built for every workflow but queued only if its kind was
-						// selected.
 						ActionMigrateWorkflow a = new ActionMigrateWorkflow(wi, options, this.Keeper, this.IsLicensed);
-						if ( (wi.IsReusable && this.Options.IsCopyReusableWorkflows)
-							|| (wi.WorkflowType == WorkflowTemplateType.List && this.Options.IsCopyListWorkflows) ) {
-							nextActions.Add(a);
-						}
+						nextActions.Add(a);
 					}
 					this.NextActions = nextActions.ToArray();
 				}

@@ -110,6 +110,12 @@ namespace FenmeBex.WorkflowMigrator.MigrateListWizard {
 		}
 
 		private void backgroundWorkerRefresh_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+			// A failed refresh is shown and drops the options, so the page stays invalid until a
+			// later refresh succeeds.
+			if (e.Error != null) {
+				this.Options = null;
+				MessageBox.Show(this, e.Error.Message, this.Wizard.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 			this.UpdateControls();
 			this.panelControls.Enabled = true;
 			this.panelRefreshStatus.Visible = false;
@@ -137,6 +143,7 @@ namespace FenmeBex.WorkflowMigrator.MigrateListWizard {
 		}
 
 		private void UpdateControls() {
+			if (this.Options == null) return;
 			this.textListTitle.Text = this.Options.NewListTitle;
 			this.checkCopyListItems.Checked = this.Options.IsCopyListItems;
 			this.checkCopyAttachments.Checked = this.Options.IsCopyAttachments;

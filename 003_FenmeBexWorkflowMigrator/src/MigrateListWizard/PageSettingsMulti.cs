@@ -198,8 +198,16 @@ namespace FenmeBex.WorkflowMigrator.MigrateListWizard
         {
             dataGrid.Rows.Clear();
 
-            // Add empty rows according to the actual number of lists gotten from the source tenant.
-            dataGrid.Rows.Add(Items.Length);
+            // A failed refresh is shown and drops the options, so the grid stays empty and the
+            // page invalid until a later refresh succeeds.
+            if (e.Error != null)
+            {
+                _options = null;
+                MessageBox.Show(this, e.Error.Message, Wizard.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            else
+                // Add empty rows according to the actual number of lists gotten from the source tenant.
+                dataGrid.Rows.Add(Items.Length);
 
             UpdateControls();
             // The first cell went into edit (EditOnEnter) while still empty; it shows its value now.
@@ -231,7 +239,9 @@ namespace FenmeBex.WorkflowMigrator.MigrateListWizard
 
         private void UpdateOptions()
         {
-            if (_options == null)
+            // While a refresh runs the grid is empty and the options may be replaced; the values
+            // were saved when the page was last left.
+            if (_options == null || backgroundWorkerRefresh.IsBusy)
                 return;
 
             // Copy data from UI controls to options array

@@ -81,9 +81,9 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
 
         private void OverwriteDialog_Shown(object sender, EventArgs e)
         {
-            // Flash the taskbar only when the dialog opens without focus. Activated stops the
-            // flashing once the user switches to it.
-            if (!this.Focused)
+            // Flash the taskbar only when the dialog opens without focus, on itself or a child.
+            // Activated stops the flashing once the user switches to it.
+            if (!this.ContainsFocus)
                 Interop.FlashWindowEx(this);
         }
 
@@ -134,11 +134,13 @@ namespace FenmeBex.WorkflowMigrator.MigrateWorkflowWizard
                 // both locals are set before they are read.
                 _parentForm.Invoke((MethodInvoker)delegate
                 {
-                    OverwriteDialog dlg = new OverwriteDialog(Utils.GetMigrationItemTypeString(item), migrationItemName);
-                    dlg.ShowApplyToAll = _showApplyToAll;
-                    dlg.ShowDialog(_parentForm);
-                    isApplyToAll = dlg.IsApplyToAll;
-                    result = dlg.Result;
+                    using (OverwriteDialog dlg = new OverwriteDialog(Utils.GetMigrationItemTypeString(item), migrationItemName))
+                    {
+                        dlg.ShowApplyToAll = _showApplyToAll;
+                        dlg.ShowDialog(_parentForm);
+                        isApplyToAll = dlg.IsApplyToAll;
+                        result = dlg.Result;
+                    }
                 });
 
                 // Cancel is always stored, so after one cancel every later conflict cancels too.

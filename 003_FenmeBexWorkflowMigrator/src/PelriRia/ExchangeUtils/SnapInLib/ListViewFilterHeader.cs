@@ -125,10 +125,11 @@ namespace PelriRia.ExchangeUtils.SnapInLib
 		}
 		//**********************************************************************
 		/// <summary>
-		/// Sets the sorting up/down arrow.
+		/// Sets the sorting up/down arrow: the order given, else the other order than the arrow
+		/// shown.
 		/// </summary>
 		//**********************************************************************
-		private void ChangeSort(int c)
+		private void ChangeSort(int c, bool? order = null)
 		{
 			hdr_column = c;
 			hdr_hditem.mask = W32_HDI.HDI_FORMAT;
@@ -142,7 +143,7 @@ namespace PelriRia.ExchangeUtils.SnapInLib
 				// Target column. => Arrow
 				if (w == hdr_column)
 				{
-					hdr_sorder = (hdr_hditem.fmt & W32_HDF.HDF_SORTUP) == 0;
+					hdr_sorder = order ?? (hdr_hditem.fmt & W32_HDF.HDF_SORTUP) == 0;
 					// Masking with HDF_NOSORT removes both arrow bits before the new one is added.
 					hdr_hditem.fmt &= W32_HDF.HDF_NOSORT;
 					hdr_hditem.fmt |= (hdr_sorder) ? (W32_HDF.HDF_SORTUP) : (W32_HDF.HDF_SORTDOWN);
@@ -160,7 +161,7 @@ namespace PelriRia.ExchangeUtils.SnapInLib
 				SendMessage(Handle, W32_HDM.HDM_SETITEMW, w, ref hdr_hditem);
 			}
 			// Invalidate the bar.
-			hdr_lstvew.Invalidate(hdr_lstvew.Bounds);
+			hdr_lstvew.Invalidate(hdr_lstvew.ClientRectangle);
 		}
 		#endregion
 
@@ -215,14 +216,12 @@ namespace PelriRia.ExchangeUtils.SnapInLib
 			{
 				return hdr_sorder;
 			}
-			// ChangeSort takes the new order from the arrow shown, not from value, so the stored
-			// value can be overwritten.
 			set
 			{
 				if (hdr_sorder != value)
 				{
 					hdr_sorder = value;
-					ChangeSort(hdr_column);
+					ChangeSort(hdr_column, value);
 				}
 			}
 		}
@@ -482,6 +481,7 @@ namespace PelriRia.ExchangeUtils.SnapInLib
 					Marshal.StructureToPtr(col_txtflt, col_hditem.pvFilter, false);
 					ListViewFilterHeader.SendMessage(col_hdrctl.Handle, W32_HDM.HDM_GETITEMW, index, ref col_hditem);
 					col_txtflt = (HDTEXTFILTER)Marshal.PtrToStructure(col_hditem.pvFilter, typeof(HDTEXTFILTER));
+					Marshal.DestroyStructure(col_hditem.pvFilter, typeof(HDTEXTFILTER));
 					Marshal.FreeCoTaskMem(col_hditem.pvFilter);
 
 					return col_txtflt.pszText;
@@ -500,6 +500,7 @@ namespace PelriRia.ExchangeUtils.SnapInLib
 						col_hditem.pvFilter = Marshal.AllocCoTaskMem(Marshal.SizeOf(col_txtflt));
 						Marshal.StructureToPtr(col_txtflt, col_hditem.pvFilter, false);
 						ListViewFilterHeader.SendMessage(col_hdrctl.Handle, W32_HDM.HDM_SETITEMW, index, ref col_hditem);
+						Marshal.DestroyStructure(col_hditem.pvFilter, typeof(HDTEXTFILTER));
 						Marshal.FreeCoTaskMem(col_hditem.pvFilter);
 					}
 				}
@@ -547,9 +548,8 @@ namespace PelriRia.ExchangeUtils.SnapInLib
 					if(index < Count)
 					{
 						ListViewFilterHeader.SendMessage(col_hdrctl.Handle, W32_HDM.HDM_GETITEMRECT, index, ref col_rectng);
-						// Width is right minus left, and the second field holds the left edge, not
-						// the height. Example: left 40, right 140 gives Size(100, 40).
-						return new Size(col_rectng.right - col_rectng.left, col_rectng.left);
+						// Width is right minus left, height bottom minus top.
+						return new Size(col_rectng.right - col_rectng.left, col_rectng.bottom - col_rectng.top);
                     }
 					return new Size(0, 0);
 				}

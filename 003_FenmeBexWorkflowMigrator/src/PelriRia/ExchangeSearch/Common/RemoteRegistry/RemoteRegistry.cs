@@ -39,8 +39,7 @@ namespace PelriRia.ExchangeSearch.Common.RemoteRegistry
         {
             try
             {
-                // The view argument is not passed on to the remote registry path, so this attempt
-                // always reads the default view.
+                // A key missing from the remote registry is looked up through WMI as well.
                 return RegKeyRR.OpenKey(machineName, hive, path, view);
             }
             catch
@@ -68,23 +67,26 @@ namespace PelriRia.ExchangeSearch.Common.RemoteRegistry
         }
 
         /// <summary>
-        /// Returns a wrapper even when the subkey does not exist. In that case the wrapped key is
-        /// null and every later call on it throws.
+        /// Throws when the key does not exist, as opening a missing subkey does.
         /// </summary>
         public static new RegKey OpenKey(string machineName, Microsoft.Win32.RegistryHive hive, string path, RegistryView view)
         {
             Microsoft.Win32.RegistryKey baseRegistryKey = null;
 
-            // Connect to the remote registry
-            baseRegistryKey = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(hive, machineName);
+            // Connect to the remote registry, in the view asked for
+            baseRegistryKey = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(hive, machineName,
+                view == RegistryView.v32 ? Microsoft.Win32.RegistryView.Registry32 : view == RegistryView.v64 ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Default);
 
             Microsoft.Win32.RegistryKey registryKey = baseRegistryKey.OpenSubKey(path);
+            baseRegistryKey.Close();
             return new RegKeyRR(hive, path, registryKey);
         }
 
         RegKeyRR(Microsoft.Win32.RegistryHive hive, string path, Microsoft.Win32.RegistryKey key)
             : base(hive, path)
         {
+            if (key == null)
+                throw new IOException(string.Format("Registry key '{0}' ({1}) does not exist.", path, hive));
             _key = key;
         }
 
