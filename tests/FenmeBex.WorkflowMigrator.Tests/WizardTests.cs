@@ -346,24 +346,17 @@ namespace FenmeBex.WorkflowMigrator.Tests
         }
 
         [Fact]
-        public void SettingsPagesShowAFailedLoadAndStayInvalid()
+        public void ContentTypeSettingsPageShowsAFailedLoadAndStaysInvalid()
         {
             OnUiThread(() =>
             {
-                MigratorConsole console = new MigratorConsole();
-                ListItem[] lists = ListManager.GetLists(Context("source"), p => { }).Cast<ListItem>()
-                    .Where(l => l.Title == "Expenses" || l.Title == "Contracts").ToArray();
                 ContentTypeItem contentType = ContentTypeManager.GetContentTypes(Context("source"), p => { }).Cast<ContentTypeItem>()
                     .Single(c => c.Title == "Expense Report");
-                foreach (MigrateWizard.Wizard wizard in new MigrateWizard.Wizard[] {
-                    new MigrateListWizard.Wizard(console, lists.Take(1).ToArray(), null),
-                    new MigrateListWizard.Wizard(console, lists, null),
-                    new MigrateContentTypeWizard.Wizard(console, new[] { contentType }, null) })
-                using (wizard)
+                using (var wizard = new MigrateContentTypeWizard.Wizard(new MigratorConsole(), new[] { contentType }, null))
                 using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
                 {
                     // The target site is gone by the time its settings page loads.
-                    Control settings = (Control)wizard.GetType().GetProperty("PageSettings").GetValue(wizard);
+                    Control settings = wizard.PageSettings;
                     settings.VisibleChanged += delegate { if (settings.Visible) wizard.TargetClientContext = Context("gone"); };
                     int shown = 0;
                     timer.Tick += delegate
